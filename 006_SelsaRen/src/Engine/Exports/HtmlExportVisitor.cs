@@ -1,0 +1,136 @@
+using System;
+using System.IO;
+using System.Globalization;
+using System.Reflection;
+using System.Text;
+using System.Xml;
+using System.Xml.Xsl;
+using SelsaRen.Common.Logging;
+
+namespace SelsaRen.Engine.Exports
+{
+    public class HtmlExportVisitor : XmlExportVisitor
+    {
+        /// <summary>
+        /// The XML base writes to fileName plus .tmp.xml; Close then turns that into HTML at
+        /// fileName.
+        /// </summary>
+        public HtmlExportVisitor(string fileName, bool isServerUnderEvaluation, string productName, ExportVisitorColumns includedColumns)
+            : base(fileName + TEMPORARY_XML_FILE_EXTENSION, isServerUnderEvaluation, productName, includedColumns)
+        {
+            m_htmlFileName = fileName;
+        }
+
+        #region Members
+        // Private readonly
+        private readonly string m_xlsPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\converter.xsl";
+
+        // Private constants
+        private const string VERBOSE_HTML_TRANSFORM = "Converting exported data to HTML...";
+        private const string TEMPORARY_XML_FILE_EXTENSION = ".tmp.xml";
+
+        // Private data members
+        private string m_cssFile = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\styles.css";
+        private string m_htmlFileName;
+
+        #endregion
+        #region Public helper methods
+
+        private string FixXmlFile(string fileName)
+        {
+            // Writes to a new name with a GUID suffix, so the source XML is never overwritten.
+            string partOneName = String.Format("{0}.{1}", fileName, Guid.NewGuid());
+
+            string line = null;
+
+            using (TextReader tr = File.OpenText(fileName))
+            {
+                using (StreamWriter sw = StreamWriterCreator.Create(partOneName, false, Encoding.Unicode))
+                {
+                    while ((line = tr.ReadLine()) != null)
+                    {
+                        // Escapes '&' so the transform can parse the file; ReadLine/WriteLine also
+                        // normalizes line endings.
+                        line = line.Replace("&", "&amp;");
+                        sw.WriteLine(line);
+                    }
+                }
+            }
+
+            return partOneName;
+        }
+        #endregion
+
+        #region Override methods
+
+        public override void Close()
+        {
+            Engine.UserInterfaceObject?.StartingJob(EngineJob.LOGHTMLEXPORT, 1);
+                // NOTE: Close the base's file.
+            base.Close();
+            Engine.ReleaseMemory();
+            XslCompiledTransform xslCompiler = new XslCompiledTransform();
+            var temporaryFilesDir = Path.Combine(Path.GetTempPath(), "SelsaRenLog");
+            if (!Directory.Exists(temporaryFilesDir))
+            {
+                Directory.CreateDirectory(temporaryFilesDir);
+            }
+            // Name carries a timestamp to the second; the template is written to disk because Load
+            // is given a path.
+            var tempXlsFilePath = Path.Combine(temporaryFilesDir, String.Format("Converter{0}.xsl", DateTime.Now.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture)));
+            string tmpedFile = string.Empty;
+            try
+            {
+                Logger.Info(VERBOSE_HTML_TRANSFORM);
+                var xslContent = File.ReadAllText(m_xlsPath);
+                string actualCssFile = File.ReadAllText(m_cssFile);
+                // The CSS is inlined into the stylesheet so the HTML does not depend on the
+                // external file.
+                xslContent = xslContent.Replace("CSS_FILE", actualCssFile);
+                xslContent = xslContent.Replace("APPLICATION_NAME", m_productName);
+                File.WriteAllText(tempXlsFilePath, xslContent, Encoding.Unicode);
+                xslCompiler.Load(tempXlsFilePath);
+                StreamWriter sw = StreamWriterCreator.Create(m_htmlFileName, false, Encoding.Unicode);
+                XmlWriter htmlWriter = XmlWriter.Create(sw);
+                tmpedFile = FixXmlFile(FileName);
+                xslCompiler.Transform(tmpedFile, htmlWriter);
+                htmlWriter.Close();
+                sw.Close();
+
+            }
+            catch (Exception ex)
+            {
+                Logger.Exception(ex);
+                throw;
+            }
+            finally
+            {
+                // Empty when the failure came before FixXmlFile, so there is no escaped copy to
+                // delete.
+                if (!string.IsNullOrEmpty(tmpedFile))
+                {
+                    File.Delete(tmpedFile);
+                }
+
+                // Intermediate files are deleted even after a failed transform; only the HTML
+                // output is left.
+                File.Delete(FileName);
+                File.Delete(tempXlsFilePath);
+
+                xslCompiler.TemporaryFiles.Delete();
+                // Reported in finally so the UI job always ends, even when the export fails.
+                Engine.UserInterfaceObject?.FinishedJob(EngineJob.LOGHTMLEXPORT);
+            }
+        }
+        #endregion
+
+        #region Properties
+
+        public string CssFile
+        {
+            get { return m_cssFile; }
+            set { m_cssFile = value; }
+        }
+        #endregion
+    }
+}

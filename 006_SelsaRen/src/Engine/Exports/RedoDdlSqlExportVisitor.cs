@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+
+namespace SelsaRen.Engine.Exports
+{
+    /// <summary>
+    /// Redo variant of the DDL SQL export; the shared base is told to produce redo, not undo,
+    /// statements.
+    /// </summary>
+    public sealed class RedoDdlSqlExportVisitor : UndoRedoDdlSqlExportVisitor
+    {
+        /// <summary>
+        /// Passed to the base as its redo/undo switch.
+        /// </summary>
+        const Boolean REDO_FLAG = true;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="RedoDdlSqlExportVisitor"/> class.
+        /// </summary>
+        /// <param name="fileName">Name of the file.</param>
+        /// <param name="isServerUnderEvaluation">Defines if the server is under evaluation or if a valid license is applied.</param>
+        /// <param name="productName">Defines a name/identifier of the product that uses the export visitors.</param>
+        public RedoDdlSqlExportVisitor(string fileName, bool isServerUnderEvaluation, string productName)
+            : base(fileName, REDO_FLAG, isServerUnderEvaluation, productName)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="RedoDdlSqlExportVisitor"/> class.
+        /// </summary>
+        /// <param name="stream">Output stream.</param>
+        /// <param name="isServerUnderEvaluation">Defines if the server is under evaluation or if a valid license is applied.</param>
+        /// <param name="productName">Defines a name/identifier of the product that uses the export visitors.</param>
+        public RedoDdlSqlExportVisitor(Stream stream, bool isServerUnderEvaluation, string productName)
+            : base(stream, REDO_FLAG, isServerUnderEvaluation, productName)
+        {
+        }
+    }
+}
