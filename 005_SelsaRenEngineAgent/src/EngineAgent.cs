@@ -31,13 +31,13 @@ namespace SelsaRen.Engine.Agent
         {
             Logger.Info("SelsaRen Engine Agent {0}.{1}.{2} starting", Assembly.GetEntryAssembly().GetName().Version.Major, Assembly.GetEntryAssembly().GetName().Version.Minor, Assembly.GetEntryAssembly().GetName().Version.Revision);
 
-            StartListener();
-
-            Logger.Info("SelsaRen Engine Agent started successfully.");
-
             m_timer = new System.Timers.Timer();
             m_timer.Interval = TimeSpan.FromMinutes(5).TotalMilliseconds;
             m_timer.Elapsed += m_timer_Elapsed;
+
+            StartListener();
+
+            Logger.Info("SelsaRen Engine Agent started successfully.");
 
             m_timer.Start();
 
@@ -48,9 +48,9 @@ namespace SelsaRen.Engine.Agent
     
          switch (productId)
            {
-         case SelsaRenProducts.LOG_2018:
+         case SelsaRenProducts.Log2018:
              return Log2018ActivationManager.Instance(instanceName);
-         case SelsaRenProducts.RECOVER_2018:
+         case SelsaRenProducts.Recover2018:
              return Recover2018ActivationManager.Instance(instanceName);
             }
             return null;

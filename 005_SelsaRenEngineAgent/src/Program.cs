@@ -5,7 +5,7 @@ using System.Reflection;
 using SelsaRen.Common.Logging;
 using System.ServiceModel;
 using SelsaRen.Activation;
-using SelsaRen.Common.Shared;
+using SelsaRen.Log;
 using System.ServiceModel.Description;
 using System.Windows.Forms;
 
@@ -23,7 +23,7 @@ namespace SelsaRen.Engine.Agent
 
         private static void ConfigureEngine(string customLogPath = null)
         {
-            Logger.Level = LoggingLevel.Debug;
+            Logger.Level = LoggingLevel.DebugMessages;
             Logger.MaxLogSize = 10 * 1024 * 1024;
             
             if(String.IsNullOrEmpty(customLogPath))

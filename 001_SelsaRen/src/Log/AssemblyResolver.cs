@@ -66,7 +66,7 @@ namespace SelsaRen.Log
 			if (args.Name.Split(',')[0] == CORE_ASSEMBLY_NAME)
 			{
 				// Try to load the .dll from current directory
-				var core_assemblyPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\" + CORE_ASSEMBLY_NAME;
+				var core_assemblyPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), CORE_ASSEMBLY_NAME);
 				if (Is64BitProcess)
 				{
 					core_assemblyPath += DLL_X64_SUFFIX;

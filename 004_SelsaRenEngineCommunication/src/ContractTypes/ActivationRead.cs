@@ -1,6 +1,7 @@
 namespace SelsaRen.Engine.Communication.ContractTypes
 {
     using System.Xml.Serialization;
+    using SelsaRen.Activation;
     [System.CodeDom.Compiler.GeneratedCodeAttribute("MSBuild", "15.9.21+g9802d43bc3")]
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]

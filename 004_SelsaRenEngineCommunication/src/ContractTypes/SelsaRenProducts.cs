@@ -1,4 +1,4 @@
-namespace SelsaRen.Engine.Communication.ContractTypes
+namespace SelsaRen.Activation
 {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("MSBuild", "15.9.21+g9802d43bc3")]
     [System.SerializableAttribute()]
