@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Column = LocalAuditorForLogClient.Column;
 
 namespace SelsaRen.Engine.Exports
 {
+    using Column = LocalAuditorForLogClient.Column;
+
     /// <summary>
     /// Serializable so a column selection can be stored or passed as a whole.
     /// </summary>

@@ -33,7 +33,7 @@ namespace SelsaRen.Engine.Exports
             public override string FormatToRaw(Field value)
             {
                 // Bool fields are shown as bits, not as True/False.
-                if (value.Column.Type == DatabaseFieldType.Bool)
+                if (value.Column.Type == DatabaseFieldType.Bit)
                 {
                     return BoolToBit((bool)value.GetValue());
                 }

@@ -1,8 +1,3 @@
-using SelsaRen.Engine.Base.Ddl;
-using SelsaRen.Engine.Controller;
-using SelsaRen.Engine.Core;
-using SelsaRen.Engine.Ddl;
-using SelsaRen.Engine.TransactionLog;
 
 using System;
 using System.Data.SqlTypes;

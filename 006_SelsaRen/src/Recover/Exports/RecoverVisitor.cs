@@ -272,6 +272,17 @@ namespace SelsaRen.Recover.Exports
         }
         #endregion
         #region Public Methods
+        public override bool ExportOnlyStateAfterOperation { get { return false; } }
+
+        public override bool ExportOnlyStateBeforeOperation { get { return false; } }
+
+        public override bool ForwardVisiting { get { return true; } }
+
+        public override void Open(bool append)
+        {
+            Open();
+        }
+
         /// <summary>
         /// The footer must be written before base.Close, otherwise the closing IDENTITY_INSERT OFF
         /// and the last table summary never reach the stream.
@@ -287,8 +298,8 @@ namespace SelsaRen.Recover.Exports
         /// <summary>
         /// Each blob becomes its own file. For table "a/b" at index 3 the name is
         /// "Blob_a_b_3.blob". A blob without a table gets "UnknownTable_3", with no extension. The
-        /// file is opened with OpenOrCreate, so an existing file of that name is written over from
-        /// the start. The blob counts toward RowsRecovered.
+        /// file is opened with Create, so an existing file of that name is replaced. The blob
+        /// counts toward RowsRecovered.
         /// </summary>
         object SelsaRen.Common.IVisitor<Engine.BlobData, object>.Visit(Engine.BlobData visited)
         {
@@ -301,7 +312,7 @@ namespace SelsaRen.Recover.Exports
                     fileOutputName = string.Format(CultureInfo.InvariantCulture, "Blob_{0}_{1}.blob", tableName, m_uniqueIndex);
                 }
 
-                using (FileStream outputFile = new FileStream(Path.Combine(m_tempBlobFolder, fileOutputName), FileMode.OpenOrCreate))
+                using (FileStream outputFile = new FileStream(Path.Combine(m_tempBlobFolder, fileOutputName), FileMode.Create))
                 {
                     byte[] buffer = new byte[BUFFER_SIZE];
                     int chunk;
@@ -442,11 +453,18 @@ namespace SelsaRen.Recover.Exports
         }
 
         /// <summary>
-        /// Every row and blob is output; the counter is ignored.
+        /// Recovery takes rows, tables and blobs, not transaction-log operations.
         /// </summary>
+        protected override void OutputOperation(DeleteRowOperation operation) { throw new NotSupportedException(); }
+        protected override void OutputOperation(InsertRowOperation operation) { throw new NotSupportedException(); }
+        protected override void OutputOperation(UpdateRowOperation operation) { throw new NotSupportedException(); }
+        protected override void OutputOperation(DdlLogOperation operation) { throw new NotSupportedException(); }
+
         protected bool OperationShouldBeOutput(uint objectCounter)
         {
-            return true;
+            // Outside evaluation everything is output; otherwise only counters 0, 10, 20 and so
+            // on.
+            return !IsServerUnderEvaluation || objectCounter % 10 == 0;
         }
 
         /// <summary>
