@@ -150,13 +150,10 @@ namespace SelsaRen.Log
         private static List<object> TablesAndRows(IEnumerable<StoredTable> tables, bool objects, bool data)
         {
             var items = new List<object>();
-            foreach (StoredTable table in tables)
-            {
-                if (objects)
-                    items.Add(table);
-                if (data)
-                    items.AddRange(table.Rows);
-            }
+            if (objects)
+                items.AddRange(tables);
+            if (data)
+                items.AddRange(tables.SelectMany(t => t.Rows));
             return items;
         }
 

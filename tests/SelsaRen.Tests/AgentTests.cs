@@ -16,7 +16,7 @@ namespace SelsaRen.Tests
     /// </summary>
     sealed class Agent : IDisposable
     {
-        public static readonly string Exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SelsaRen.Engine.Agent.exe");
+        public static readonly string Exe = Path.Combine(Path.GetDirectoryName(typeof(Agent).Assembly.Location), "SelsaRen.Engine.Agent.exe");
         public readonly Process Process;
         public readonly EngineServerClient Client;
 

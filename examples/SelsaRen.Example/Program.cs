@@ -1,0 +1,48 @@
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using SelsaRen.Engine;
+using SelsaRen.Log;
+using SelsaRen.Recover;
+using SelsaRen.Recover.Exports;
+
+namespace SelsaRen.Example
+{
+    /// <summary>
+    /// The library calls no program of this repository makes: the engine and its configuration,
+    /// offline databases from backups, and recovery from a detached data file.
+    /// </summary>
+    class Program
+    {
+        static int Main(string[] args)
+        {
+            string sample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Sample");
+            string dataFile = args.Length > 0 ? args[0] : Path.Combine(sample, "Shop.mdf");
+            string backupFile = args.Length > 1 ? args[1] : Path.Combine(sample, "Shop.bak");
+            string output = args.Length > 2 ? args[2] : "recovered.sql";
+
+            SelsaRen.Log.Engine.Initialize();
+            Config.ConfigureLogging(new LoggingConfiguration { LogFile = output + ".log", Level = LogMessageLevel.EVERYTHING });
+            SelsaRen.Log.Engine.UserInterfaceObject = new UserInterface();
+            Console.WriteLine("Log engine {0}", SelsaRen.Log.Engine.Version);
+
+            foreach (IBackup backup in SelsaRen.Log.Engine.CreateBackupSource(backupFile))
+            {
+                OfflineDatabase offline = SelsaRen.Log.Engine.CreateOfflineDatabase(backup);
+                Console.WriteLine("Backup set {0} of {1} ({2}, {3:d}): {4} table(s)", backup.Position, backup.DatabaseName, backup.Type, backup.EndDate, new System.Collections.Generic.List<ITable>(offline.Tables).Count);
+            }
+
+            var visitor = new RecoverVisitor(null, Path.GetFileNameWithoutExtension(dataFile), output, false, false, SqlServerVersion.Sql2016);
+            visitor.Open();
+            using (RecoveryWizard wizard = SelsaRen.Log.Engine.CreateRecoveryWizard(null))
+            {
+                var sources = new ReadOnlyCollection<SourceProperties>(new[] { new SourceProperties(SourceType.DetachedDataFile, dataFile) });
+                wizard.RecoverLostData(sources, SqlServerVersion.Sql2016, visitor);
+            }
+            visitor.Close();
+            SelsaRen.Log.Engine.ReleaseMemory();
+            Console.WriteLine("{0} table(s) and {1} row(s) recovered into {2}", visitor.ObjectsRecovered, visitor.RowsRecovered, output);
+            return 0;
+        }
+    }
+}
