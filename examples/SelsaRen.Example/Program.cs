@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using SelsaRen.Engine;
 using SelsaRen.Log;
 using SelsaRen.Recover;
@@ -10,7 +11,7 @@ namespace SelsaRen.Example
 {
     /// <summary>
     /// The library calls no program of this repository makes: the engine and its configuration,
-    /// offline databases from backups, and recovery from a detached data file.
+    /// offline databases from backups, recovery from a detached data file, and the log exports.
     /// </summary>
     class Program
     {
@@ -20,6 +21,8 @@ namespace SelsaRen.Example
             string dataFile = args.Length > 0 ? args[0] : Path.Combine(sample, "Shop.mdf");
             string backupFile = args.Length > 1 ? args[1] : Path.Combine(sample, "Shop.bak");
             string output = args.Length > 2 ? args[2] : "recovered.sql";
+            if (Environment.GetEnvironmentVariable(SelsaRen.Common.Db.SqlServerInstance.ROOT_VARIABLE) == null)
+                Environment.SetEnvironmentVariable(SelsaRen.Common.Db.SqlServerInstance.ROOT_VARIABLE, Path.Combine(sample, "SqlServer"));
 
             SelsaRen.Log.Engine.Initialize();
             Config.ConfigureLogging(new LoggingConfiguration { LogFile = output + ".log", Level = LogMessageLevel.EVERYTHING });
@@ -34,12 +37,11 @@ namespace SelsaRen.Example
 
             var visitor = new RecoverVisitor(null, Path.GetFileNameWithoutExtension(dataFile), output, false, false, SqlServerVersion.Sql2016);
             visitor.Open();
+            var sources = new ReadOnlyCollection<SourceProperties>(new[] { new SourceProperties(SourceType.DetachedDataFile, dataFile) });
             using (RecoveryWizard wizard = SelsaRen.Log.Engine.CreateRecoveryWizard(null))
-            {
-                var sources = new ReadOnlyCollection<SourceProperties>(new[] { new SourceProperties(SourceType.DetachedDataFile, dataFile) });
                 wizard.RecoverLostData(sources, SqlServerVersion.Sql2016, visitor);
-            }
             visitor.Close();
+            LogExports.Run(SelsaRen.Log.Engine.CreateOfflineDatabase(sources).Tables.First(), Path.GetDirectoryName(Path.GetFullPath(output)));
             SelsaRen.Log.Engine.ReleaseMemory();
             Console.WriteLine("{0} table(s) and {1} row(s) recovered into {2}", visitor.ObjectsRecovered, visitor.RowsRecovered, output);
             return 0;

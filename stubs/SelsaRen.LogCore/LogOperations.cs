@@ -73,7 +73,7 @@ namespace SelsaRen.Engine
     public interface ILogOperation
     {
         Lsn Lsn { get; }
-        Lsn? PreviousOperationLsn { get; }
+        Lsn PreviousOperationLsn { get; }
         TransactionId TransId { get; }
         Transaction Transaction { get; }
         object Accept(ILogOperationVisitor visitor);
@@ -99,7 +99,7 @@ namespace SelsaRen.Engine
     public abstract class LogOperation : ILogOperation
     {
         public Lsn Lsn { get; set; }
-        public Lsn? PreviousOperationLsn { get; set; }
+        public Lsn PreviousOperationLsn { get; set; }
         public TransactionId TransId { get; set; }
         public Transaction Transaction { get; set; }
         public abstract object Accept(ILogOperationVisitor visitor);

@@ -178,13 +178,13 @@ END";
 
         #region Protected Methods
 
-        protected override void OutputOperation(Lsn.Insert.InsertRowOperation operation) =>
+        protected override void OutputOperation(InsertRowOperation operation) =>
             OutputInsertDeleteOperation(operation, true);
 
-        protected override void OutputOperation(Lsn.Delete.DeleteRowOperation operation) =>
+        protected override void OutputOperation(DeleteRowOperation operation) =>
             OutputInsertDeleteOperation(operation, false);
 
-        protected override void OutputOperation(Lsn.Update.UpdateRowOperation operation)
+        protected override void OutputOperation(UpdateRowOperation operation)
         {
             // History counts as reconstructed only when both the before and the after rows exist
             // and are valid. Otherwise only the header, the key lines and a PRINT are written.
@@ -242,7 +242,7 @@ END";
                 m_companyName, EscapeSqlLiteral(m_operationFileName), EscapeSqlLiteral(m_detailsFileName)));
         }
 
-        private void OutputClusteredKey(Lsn.Update.UpdateRowOperation operation)
+        private void OutputClusteredKey(UpdateRowOperation operation)
         {
             if (operation.ClusteredKey == null || !operation.ClusteredKey.IsValid)
                 return;
@@ -278,7 +278,7 @@ END";
             m_detailsWriterAdapter.WriteLineRaw(string.Empty);
         }
 
-        private void OutputInsertDeleteOperation(Lsn.InsertDelete.InsertDeleteRowOperation operation, bool isInsert)
+        private void OutputInsertDeleteOperation(InsertDeleteRowOperation operation, bool isInsert)
         {
             // An operation with no rows still gets one operation line, flagged as not
             // reconstructed, plus a PRINT in the script.
@@ -294,7 +294,7 @@ END";
             {
                 // Each row gets its own operation line with the same LSN. The detail lines tell
                 // the rows apart by row ordinal.
-                OutputOperationHeader(operation, true);
+                OutputOperationHeader(operation, row != null && row.IsValid);
 
                 if (row != null && row.IsValid)
                 {
@@ -391,7 +391,7 @@ END";
             {
                 // Bit columns are written as a bit value instead of through ToString. This relies
                 // on GetValue returning a bool for them.
-                if (value.Column.Type == SelsaRen.Log.Core.DatabaseFieldType.Bit)
+                if (value.Column.Type == DatabaseFieldType.Bit)
                 {
                     return ExportVisitorHelpers.BoolToBit((bool)value.GetValue());
                 }
@@ -400,7 +400,7 @@ END";
 
             public override string FormatToRaw(System.DateTime value) => FormatToRaw(ExportVisitorHelpers.DateToSqlString(value));
 
-            public override string GetRawBlobPrefix(SelsaRen.Log.Core.DatabaseFieldType type, int xtype) =>
+            public override string GetRawBlobPrefix(DatabaseFieldType type, int xtype) =>
               ExportVisitorHelpers.GetPrefixOnlyIfBinaryColumn(type, xtype);
         }
 

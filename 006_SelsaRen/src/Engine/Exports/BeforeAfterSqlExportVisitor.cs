@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using SelsaRen.Log.Core;
 
 namespace SelsaRen.Engine.Exports
 {
@@ -146,10 +145,10 @@ END";
 
         #region Protected Methods
 
-        protected override void OutputOperation(Lsn.Insert.InsertRowOperation operation) =>
+        protected override void OutputOperation(InsertRowOperation operation) =>
             OutputInsertDeleteOperation(operation, true);
 
-        protected override void OutputOperation(Lsn.Update.UpdateRowOperation operation)
+        protected override void OutputOperation(UpdateRowOperation operation)
         {
             // A row counts as reconstructed only when both the before and the after rows exist and
             // are valid. Otherwise the header is flagged 0, key rows are still written and a PRINT
@@ -191,7 +190,7 @@ END";
             OutputOperationFooter();
         }
 
-        protected override void OutputOperation(Lsn.Delete.DeleteRowOperation operation) =>
+        protected override void OutputOperation(DeleteRowOperation operation) =>
             OutputInsertDeleteOperation(operation, false);
 
         protected override void OutputOperation(Common.DdlAuditing.Operations.DdlLogOperation operation)
@@ -204,7 +203,7 @@ END";
 
         private static string EscapeSqlLiteral(string value) => value?.Replace("'", "''");
 
-        private void OutputClusteredKey(Lsn.Update.UpdateRowOperation operation)
+        private void OutputClusteredKey(UpdateRowOperation operation)
         {
             if (operation.ClusteredKey == null || !operation.ClusteredKey.IsValid)
                 return;
@@ -233,7 +232,7 @@ END";
                 m_formatter.FormatToRaw(newValue));
         }
 
-        private void OutputInsertDeleteOperation(Lsn.InsertDelete.InsertDeleteRowOperation operation, bool isInsert)
+        private void OutputInsertDeleteOperation(InsertDeleteRowOperation operation, bool isInsert)
         {
             // With no rows, one header flagged as not reconstructed is written, followed by a
             // PRINT and a GO.
@@ -365,7 +364,7 @@ END";
             /// Text blobs are wrapped as (N'...') and binary blobs as (N'0x...'), with the same
             /// suffix closing both.
             /// </summary>
-            public override string GetRawBlobPrefix(SelsaRen.Log.Core.DatabaseFieldType type, int xtype) =>
+            public override string GetRawBlobPrefix(DatabaseFieldType type, int xtype) =>
                 ExportVisitorHelpers.IsBinaryColumn(type, xtype) ? BINARY_FIELD_AS_TEXT_PREFIX : FIELD_AS_TEXT_PREFIX;
 
             public override string GetRawBlobSuffix(IColumn column) => FIELD_AS_TEXT_SUFFIX;

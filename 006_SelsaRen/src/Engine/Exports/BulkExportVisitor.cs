@@ -1,9 +1,7 @@
 using System;
 using SelsaRen.Common.Logging;
 using SelsaRen.Common.DdlAuditing;
-using SelsaRen.Common.DdlAuditing.Logging;
 using SelsaRen.Common.DdlAuditing.Operations;
-using SelsaRen.Common.DdlAuditing.Utilities;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -52,8 +50,8 @@ namespace SelsaRen.Engine.Exports
 
 			// Example: "C:\out\audit.sql" gives "C:\out\auditDetails.dat" and
 			// "C:\out\auditOperations.dat".
-			m_selsaRenLogOperationDetailsFileName = string.Format("{0}\\{1}Details.dat", dirName, name);
-			m_selsaRenLogOperationFileName = string.Format("{0}\\{1}Operations.dat", dirName, name);
+			m_selsaRenLogOperationDetailsFileName = Path.Combine(dirName, name + "Details.dat");
+			m_selsaRenLogOperationFileName = Path.Combine(dirName, name + "Operations.dat");
 		}
 
 		/// <summary>
@@ -172,7 +170,7 @@ namespace SelsaRen.Engine.Exports
 			{
 				// Every row gets an operation row, even an invalid one. Only valid rows produce
 				// detail lines.
-				OutputOperationHeader(operation, row, (Row) null, true, false, i++);
+				OutputOperationHeader(operation, row, (Row) null, row != null && row.IsValid, false, i++);
 
 				if (row != null && row.IsValid)
 				{
@@ -233,7 +231,7 @@ namespace SelsaRen.Engine.Exports
 
 			foreach (Row row in (InsertDeleteRowOperation)operation)
 			{
-				OutputOperationHeader(operation, row, null, true, false, i++);
+				OutputOperationHeader(operation, row, null, row != null && row.IsValid, false, i++);
 
 				if (row != null && row.IsValid)
 				{
@@ -252,7 +250,7 @@ namespace SelsaRen.Engine.Exports
 			opLine.Append(operation.Lsn.ToString());
 			opLine.Append(TAB);
 
-			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.OperationName))
+			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.OperationType))
 			{
 				opLine.Append(operation.Name);
 			}
@@ -261,31 +259,31 @@ namespace SelsaRen.Engine.Exports
 			opLine.Append(operation.AffectedObjectName ?? "NULL");
 			opLine.Append(TAB);
 
-			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.UserName))
+			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.Username))
 			{
 				opLine.Append(operation.Transaction.UserName);
 			}
 			opLine.Append(TAB);
 
-			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.TransId))
+			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.TransactionId))
 			{
 				opLine.Append(operation.TransId);
 			}
 			opLine.Append(TAB);
 
-			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.TransBeginTime))
+			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.BeginTime))
 			{
 				opLine.Append(m_formatter.FormatToRaw(operation.Transaction.BeginTime));
 			}
 			opLine.Append(TAB);
 
-			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.TransEndTime))
+			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.EndTime))
 			{
 				opLine.Append(m_formatter.FormatToRaw(operation.Transaction.EndTime));
 			}
 			opLine.Append(TAB);
 
-			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.TransDescription))
+			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.Description))
 			{
 				opLine.Append(operation.Transaction.Description);
 			}
@@ -298,7 +296,7 @@ namespace SelsaRen.Engine.Exports
 			opLine.Append(TAB);
 			opLine.Append(TAB);
 
-			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.TransSPID))
+			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.Spid))
 			{
 				opLine.Append(operation.Transaction.Spid.ToString(CultureInfo.InvariantCulture));
 			}
@@ -310,13 +308,13 @@ namespace SelsaRen.Engine.Exports
 			opLine.Append(this.DatabaseName);
 			opLine.Append(TAB);
 
-			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.TransState))
+			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.State))
 			{
 				opLine.Append(ExportVisitorHelpers.GetTransactionStateName(operation.Transaction.State));
 			}
 			opLine.Append(TAB);
 
-			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.SchemaName))
+			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.AffectedObjectSchema))
 			{
 				opLine.Append(operation.AffectedObjectSchema ?? "NULL");
 			}
@@ -347,13 +345,13 @@ namespace SelsaRen.Engine.Exports
 			}
 			opLine.Append(TAB);
 
-			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.TransDuration))
+			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.Duration))
 			{
 				opLine.Append(operation.Transaction.Duration.HasValue ? ExportVisitorHelpers.DoubleToString(operation.Transaction.Duration.Value.TotalMilliseconds) : "NULL");
 			}
 			opLine.Append(TAB);
 
-			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.TransLogOnTime))
+			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.LogOnTime))
 			{
 				// The last column has no trailing tab. WriteLineRaw ends the record.
 				opLine.Append(m_formatter.FormatToRaw(operation.Transaction.LogOnTime));
@@ -448,7 +446,7 @@ namespace SelsaRen.Engine.Exports
 			opLine.Append(operation.Lsn.ToString());
 			opLine.Append(TAB);
 
-			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.OperationName))
+			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.OperationType))
 			{
 				opLine.Append(ExportVisitorHelpers.GetOperationTypeName(operation.OperationType));
 			}
@@ -457,31 +455,31 @@ namespace SelsaRen.Engine.Exports
 			opLine.Append(tableName);
 			opLine.Append(TAB);
 
-			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.UserName))
+			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.Username))
 			{
 				opLine.Append(operation.Transaction.UserName);
 			}
 			opLine.Append(TAB);
 
-			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.TransId))
+			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.TransactionId))
 			{
 				opLine.Append(operation.TransId);
 			}
 			opLine.Append(TAB);
 
-			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.TransBeginTime))
+			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.BeginTime))
 			{
 				opLine.Append(m_formatter.FormatToRaw(operation.Transaction.BeginTime));
 			}
 			opLine.Append(TAB);
 
-			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.TransEndTime))
+			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.EndTime))
 			{
 				opLine.Append(m_formatter.FormatToRaw(operation.Transaction.EndTime));
 			}
 			opLine.Append(TAB);
 
-			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.TransDescription))
+			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.Description))
 			{
 				opLine.Append(operation.Transaction.Description);
 			}
@@ -490,7 +488,7 @@ namespace SelsaRen.Engine.Exports
 			opLine.Append(ExportVisitorHelpers.BoolToBit(rowReconstructed));
 			opLine.Append(TAB);
 
-			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.Page))
+			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.PageId))
 			{
 				opLine.Append(operation.PageId);
 			}
@@ -505,7 +503,7 @@ namespace SelsaRen.Engine.Exports
 			opLine.Append(ExportVisitorHelpers.GetIdKey(operation.Table, row, clusteredIndexRow));
 			opLine.Append(TAB);
 
-			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.TransSPID))
+			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.Spid))
 			{
 				opLine.Append(operation.Transaction.Spid.ToString(CultureInfo.CurrentCulture));
 			}
@@ -517,13 +515,13 @@ namespace SelsaRen.Engine.Exports
 			opLine.Append(this.DatabaseName);
 			opLine.Append(TAB);
 
-			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.TransState))
+			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.State))
 			{
 				opLine.Append(ExportVisitorHelpers.GetTransactionStateName(operation.Transaction.State));
 			}
 			opLine.Append(TAB);
 
-			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.SchemaName))
+			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.AffectedObjectSchema))
 			{
 				opLine.Append(tableSchemaName);
 			}
@@ -545,13 +543,13 @@ namespace SelsaRen.Engine.Exports
 			}
 			opLine.Append(TAB);
 
-			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.TransDuration))
+			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.Duration))
 			{
 				opLine.Append(operation.Transaction.Duration.HasValue ? ExportVisitorHelpers.DoubleToString(operation.Transaction.Duration.Value.TotalMilliseconds) : "NULL");
 			}
 			opLine.Append(TAB);
 
-			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.TransLogOnTime))
+			if (this.ColumnIsIncluded(LocalAuditorForLogClient.Column.LogOnTime))
 			{
 				opLine.Append(m_formatter.FormatToRaw(operation.Transaction.LogOnTime));
 			}

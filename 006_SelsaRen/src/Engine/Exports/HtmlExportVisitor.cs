@@ -23,14 +23,14 @@ namespace SelsaRen.Engine.Exports
 
         #region Members
         // Private readonly
-        private readonly string m_xlsPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\converter.xsl";
+        private readonly string m_xlsPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "converter.xsl");
 
         // Private constants
         private const string VERBOSE_HTML_TRANSFORM = "Converting exported data to HTML...";
         private const string TEMPORARY_XML_FILE_EXTENSION = ".tmp.xml";
 
         // Private data members
-        private string m_cssFile = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\styles.css";
+        private string m_cssFile = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "styles.css");
         private string m_htmlFileName;
 
         #endregion
@@ -65,10 +65,10 @@ namespace SelsaRen.Engine.Exports
 
         public override void Close()
         {
-            Engine.UserInterfaceObject?.StartingJob(EngineJob.LOGHTMLEXPORT, 1);
+            SelsaRen.Log.Engine.UserInterfaceObject?.StartingJob(SelsaRen.Log.EngineJob.LOGHTMLEXPORT, 1);
                 // NOTE: Close the base's file.
             base.Close();
-            Engine.ReleaseMemory();
+            SelsaRen.Log.Engine.ReleaseMemory();
             XslCompiledTransform xslCompiler = new XslCompiledTransform();
             var temporaryFilesDir = Path.Combine(Path.GetTempPath(), "SelsaRenLog");
             if (!Directory.Exists(temporaryFilesDir))
@@ -119,7 +119,7 @@ namespace SelsaRen.Engine.Exports
 
                 xslCompiler.TemporaryFiles.Delete();
                 // Reported in finally so the UI job always ends, even when the export fails.
-                Engine.UserInterfaceObject?.FinishedJob(EngineJob.LOGHTMLEXPORT);
+                SelsaRen.Log.Engine.UserInterfaceObject?.FinishedJob(SelsaRen.Log.EngineJob.LOGHTMLEXPORT);
             }
         }
         #endregion

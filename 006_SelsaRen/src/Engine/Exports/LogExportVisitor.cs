@@ -130,7 +130,7 @@ namespace SelsaRen.Engine.Exports
         public object Visit(IDdlLogOperation visited)
         {
             var operation = visited as DdlLogOperation;
-            if (visited == null)
+            if (operation == null)
                 throw new NotImplementedException("Visiting not implemented for any inheriting class other than DdlLogOperation.");
 
             // DDL operations go through the same Start/Output/End sequence as DML ones.
@@ -236,10 +236,10 @@ namespace SelsaRen.Engine.Exports
         /// </summary>
         public int IncludedColumnsCount
         {
-            // A null set reports MaxCount, since every column is exported; an empty set reports 0.
+            // A null or empty set reports MaxCount, since every column is exported.
             get
             {
-                if (m_includedColumns != null)
+                if (m_includedColumns != null && m_includedColumns.Count > 0)
                 {
                     return m_includedColumns.Count;
                 }
@@ -482,8 +482,9 @@ namespace SelsaRen.Engine.Exports
         /// <returns>True if the visited operation should be output.</returns>
         private bool OperationShouldBeOutput()
         {
-            // Every visited operation is currently output.
-            return true;
+            // Outside evaluation every operation is output; otherwise only the 1st, 11th, 21st
+            // and so on.
+            return !IsServerUnderEvaluation || VisitedOperationsCount % 10 == 0;
         }
 
         #endregion

@@ -464,9 +464,9 @@ namespace SelsaRen.Engine.Exports
             WriteLineFormatRaw(
                     DDL_OPERATION_FORMAT,
                     /* {0} LSN                     */ m_formatter.FormatToRaw((object)operation.Lsn),
-                    /* {1} OPERATION NAME          */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.OperationName, operation.Name)),
+                    /* {1} OPERATION NAME          */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.OperationType, operation.Name)),
                     /* {2} AFFECTED OBJECT NAME    */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.AffectedObjectName, operation.AffectedObjectName)),
-                    /* {3} USERNAME                */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.UserName, operation.Transaction.UserName)),
+                    /* {3} USERNAME                */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.Username, operation.Transaction.UserName)),
                     /* {4} TRANSID                 */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded(LocalAuditorForLogClient.Column.TransactionId, operation.TransId)),
                     /* {5} BEGIN_TIME              */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded2(LocalAuditorForLogClient.Column.BeginTime, operation.Transaction.BeginTime)),
                     /* {6} END_TIME                */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded2(LocalAuditorForLogClient.Column.EndTime, operation.Transaction.EndTime)),
@@ -479,7 +479,7 @@ namespace SelsaRen.Engine.Exports
                     /* {13} PARENT OBJECT SCHEMA   */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.ParentObjectSchema, operation.ParentObjectSchema)),
                     /* {14} PARENT OBJECT NAME     */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.ParentObjectName, operation.ParentObjectName)),
                     /* {15} PREV OPERATION LSN     */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded(LocalAuditorForLogClient.Column.PreviousOperationLsn, operation.PreviousOperationLsn)),
-                    /* {16} DURATION               */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded2(LocalAuditorForLogClient.Column.TransactionDuration, operation.Transaction.Duration)),
+                    /* {16} DURATION               */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded2(LocalAuditorForLogClient.Column.Duration, operation.Transaction.Duration)),
                     /* {17} LOG ON TIME            */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded2(LocalAuditorForLogClient.Column.LogOnTime, operation.Transaction.LogOnTime)),
                     /* {18} TABLE PREFIX           */ m_companyName
                 );
@@ -661,8 +661,8 @@ namespace SelsaRen.Engine.Exports
                     DML_OPERATION_FORMAT,
                     /* {0} LSN                    */ m_formatter.FormatToRaw((object)operation.Lsn),
                     /* {1} OPERATION TYPE         */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded(LocalAuditorForLogClient.Column.OperationType, operation.OperationType)),
-                    /* {2} TABLE NAME             */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.TableName, operation.Table.Name)),
-                    /* {3} USER NAME              */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.UserName, operation.Transaction.UserName)), 
+                    /* {2} TABLE NAME             */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.AffectedObjectName, operation.Table.Name)),
+                    /* {3} USER NAME              */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.Username, operation.Transaction.UserName)), 
                     /* {4} TRANS ID               */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded(LocalAuditorForLogClient.Column.TransactionId, operation.TransId)),
                     /* {5} BEGIN TIME             */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded2(LocalAuditorForLogClient.Column.BeginTime, operation.Transaction.BeginTime)),
                     /* {6} END TIME               */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded2(LocalAuditorForLogClient.Column.EndTime, operation.Transaction.EndTime)),
@@ -675,11 +675,11 @@ namespace SelsaRen.Engine.Exports
                     /* {13} SERVER                */ m_formatter.FormatToRaw(this.ServerName),
                     /* {14} DATABASE              */ m_formatter.FormatToRaw(this.DatabaseName),
                     /* {15} STATE                 */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded(LocalAuditorForLogClient.Column.State, operation.Transaction.State)),
-                    /* {16} SCHEMA NAME           */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.SchemaName, operation.Table.SchemaName)),
+                    /* {16} SCHEMA NAME           */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.AffectedObjectSchema, operation.Table.SchemaName)),
                     /* {17} PARTIALLY RECONSTRUCT */ m_formatter.FormatToRaw(rowPartiallyReconstructed),
                     /* {18} ROW ORDINAL           */ m_formatter.FormatToRaw(rowOrdinal),
                     /* {19} PREV OPERATION LSN    */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded(LocalAuditorForLogClient.Column.PreviousOperationLsn, operation.PreviousOperationLsn)),
-                    /* {20} DURATION              */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded2(LocalAuditorForLogClient.Column.TransactionDuration, operation.Transaction.Duration)),
+                    /* {20} DURATION              */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded2(LocalAuditorForLogClient.Column.Duration, operation.Transaction.Duration)),
                     /* {21} LOG ON TIME           */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded2(LocalAuditorForLogClient.Column.LogOnTime, operation.Transaction.LogOnTime)),
                     /* {22} PREFIX                */ m_companyName
                 );

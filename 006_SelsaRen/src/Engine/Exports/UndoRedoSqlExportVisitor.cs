@@ -270,7 +270,7 @@ namespace SelsaRen.Engine.Exports
         /// A flag indicating whether source log had operations that are not
         /// processed by this exporter
         /// </summary>
-        private bool m_someOperationsNotProcessed = true;
+        private bool m_someOperationsNotProcessed = false;
 
         /// <summary>
         /// Name of the table with which identity insert was last turned on
@@ -1290,7 +1290,7 @@ namespace SelsaRen.Engine.Exports
                 if (value == null || value.IsNull) { return RawNull; }
                 // SQL Server has no boolean literal, so Boolean columns are written as a bit. The
                 // value is cast to bool, so GetValue must return one for these columns.
-                if (value.Column.Type == DatabaseFieldType.Boolean)
+                if (value.Column.Type == DatabaseFieldType.Bit)
                 {
                     return ExportVisitorHelpers.BoolToBit((bool)value.GetValue());
                 }

@@ -334,28 +334,26 @@ namespace SelsaRen.Engine.Exports
                     SqlXml xmlReader = new SqlXml(xmlStream);
                     XmlReader reader = xmlReader.CreateReader();
 
-                    bool readSuccessfully = true;
-
-                    // ReadOuterXml advances the reader past the node it returns. An empty result
-                    // makes the whole value be written as one string after any parts already
-                    // written.
-                    while (reader.Read())
+                    // ReadOuterXml advances the reader past the element it returns, so the next
+                    // node is read only after any other node, whose text is written escaped.
+                    reader.Read();
+                    while (!reader.EOF)
                     {
-                        string current = reader.ReadOuterXml();
+                        string current;
+                        if (reader.NodeType == XmlNodeType.Element)
+                        {
+                            current = reader.ReadOuterXml();
+                        }
+                        else
+                        {
+                            current = System.Security.SecurityElement.Escape(reader.Value);
+                            reader.Read();
+                        }
+
                         if (!string.IsNullOrEmpty(current))
                         {
                             WriteBlobPart(current);
                         }
-                        else
-                        {
-                            readSuccessfully = false;
-                            break;
-                        }
-                    }
-
-                    if (!readSuccessfully)
-                    {
-                        WriteBlobPart(xmlReader.Value);
                     }
                 }
             }

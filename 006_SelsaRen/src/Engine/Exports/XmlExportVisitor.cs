@@ -1,5 +1,4 @@
 using SelsaRen.Common.DdlAuditing.Operations;
-using SelsaRen.Common.Formats;
 using SelsaRen.Common.Logging;
 using System;
 using System.Globalization;
@@ -255,7 +254,7 @@ namespace SelsaRen.Engine.Exports
 			// child content.
 			m_writer.WriteStartElement(OUTPUT_TAG);
 		    WriteAttribute(APPLICATION_ATTRIBUTE, m_productName);
-		    WriteAttribute(VERSION_ATTRIBUTE, Engine.Version);
+		    WriteAttribute(VERSION_ATTRIBUTE, SelsaRen.Log.Engine.Version);
 			WriteAttribute(TIME_ATTRIBUTE, m_formatter.FormatToRaw(now));
 			WriteAttribute(SERVER_ATTRIBUTE, ServerName);
 			WriteAttribute(DATABASE_ATTRIBUTE, DatabaseName);
@@ -323,23 +322,23 @@ namespace SelsaRen.Engine.Exports
 			// id_key or row_ordinal.
 			m_writer.WriteStartElement(OPERATION_TAG);
 			
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.LSN, LSN_ATTRIBUTE, operation.Lsn);
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.PREVIOUSLSN, PREVIOUS_LSN_ATTRIBUTE, operation.PreviousOperationLsn);
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.OPERATION, TYPE_ATTRIBUTE, operation.Name);
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.AFFECTEDOBJECTSCHEMA, AFFECTED_OBJECT_SCHEMA_ATTRIBUTE, operation.AffectedObjectSchema);
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.AFFECTEDOBJECT, AFFECTED_OBJECT_NAME_ATTRIBUTE, operation.AffectedObjectName);
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.PARENTOBJECTSCHEMA, PARENT_OBJECT_SCHEMA_ATTRIBUTE, operation.ParentObjectSchema);
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.PARENTOBJECT, PARENT_OBJECT_NAME_ATTRIBUTE, operation.ParentObjectName);
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.USERNAME, USER_ATTRIBUTE, operation.Transaction.UserName);
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.TRANSACTIONID, TRANS_ID_ATTRIBUTE,  operation.TransId);
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.BEGINTIME, TRANS_BEGIN_ATTRIBUTE, m_formatter.FormatToRaw(operation.Transaction.BeginTime));
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.ENDTIME, TRANS_END_ATTRIBUTE, m_formatter.FormatToRaw(operation.Transaction.EndTime));
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.DESCRIPTION, TRANS_DESCRIPTION_ATTRIBUTE, operation.Transaction.Description);
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.DURATION, TRANS_DURATION_ATTRIBUTE, operation.Transaction.Duration);
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.SPID, SPID_ATTRIBUTE, operation.Transaction.Spid);
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.STATE, STATE_ATTRIBUTE, ExportVisitorHelpers.GetTransactionStateName(operation.Transaction.State));
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.USERIDORSID, USER_ID_OR_SID_ATTRIBUTE, operation.Transaction.UserIdSid);
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.LOGONTIME, LOGON_TIME_ATTRIBUTE, m_formatter.FormatToRaw(operation.Transaction.LogOnTime));
+			WriteAttribute(LSN_ATTRIBUTE, operation.Lsn);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.PreviousOperationLsn, PREVIOUS_LSN_ATTRIBUTE, operation.PreviousOperationLsn);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.OperationType, TYPE_ATTRIBUTE, operation.Name);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.AffectedObjectSchema, AFFECTED_OBJECT_SCHEMA_ATTRIBUTE, operation.AffectedObjectSchema);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.AffectedObjectName, AFFECTED_OBJECT_NAME_ATTRIBUTE, operation.AffectedObjectName);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.ParentObjectSchema, PARENT_OBJECT_SCHEMA_ATTRIBUTE, operation.ParentObjectSchema);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.ParentObjectName, PARENT_OBJECT_NAME_ATTRIBUTE, operation.ParentObjectName);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.Username, USER_ATTRIBUTE, operation.Transaction.UserName);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.TransactionId, TRANS_ID_ATTRIBUTE,  operation.TransId);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.BeginTime, TRANS_BEGIN_ATTRIBUTE, m_formatter.FormatToRaw(operation.Transaction.BeginTime));
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.EndTime, TRANS_END_ATTRIBUTE, m_formatter.FormatToRaw(operation.Transaction.EndTime));
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.Description, TRANS_DESCRIPTION_ATTRIBUTE, operation.Transaction.Description);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.Duration, TRANS_DURATION_ATTRIBUTE, operation.Transaction.Duration);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.Spid, SPID_ATTRIBUTE, operation.Transaction.Spid);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.State, STATE_ATTRIBUTE, ExportVisitorHelpers.GetTransactionStateName(operation.Transaction.State));
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.UserIdOrSid, USER_ID_OR_SID_ATTRIBUTE, operation.Transaction.UserIdSid);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.LogOnTime, LOGON_TIME_ATTRIBUTE, m_formatter.FormatToRaw(operation.Transaction.LogOnTime));
 			
 			OutputDdlDetails(operation);
 			OutputOperationFooter();
@@ -419,7 +418,7 @@ namespace SelsaRen.Engine.Exports
 
 			foreach (Row row in operation)
 			{
-				OutputOperationHeader(operation, row, null, true, false, rowOrdinal++);
+				OutputOperationHeader(operation, row, null, row.IsValid, false, rowOrdinal++);
 
 				if (row.IsValid)
 				{
@@ -448,29 +447,29 @@ namespace SelsaRen.Engine.Exports
 			// comments. Every call has to be matched by exactly one OutputOperationFooter call.
 			m_writer.WriteStartElement(OPERATION_TAG);
 			
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.LSN, LSN_ATTRIBUTE, operation.Lsn);
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.PREVIOUSLSN, PREVIOUS_LSN_ATTRIBUTE, operation.PreviousOperationLsn);
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.OPERATION, TYPE_ATTRIBUTE, ExportVisitorHelpers.GetOperationTypeName(operation.OperationType));
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.AFFECTEDOBJECTSCHEMA, AFFECTED_OBJECT_SCHEMA_ATTRIBUTE, operation.Table.SchemaName);
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.AFFECTEDOBJECT, AFFECTED_OBJECT_NAME_ATTRIBUTE, operation.Table.Name);
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.USERNAME, USER_ATTRIBUTE, operation.Transaction.UserName);
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.TRANSACTIONID, TRANS_ID_ATTRIBUTE,  operation.TransId);
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.BEGINTIME, TRANS_BEGIN_ATTRIBUTE, m_formatter.FormatToRaw(operation.Transaction.BeginTime));
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.ENDTIME, TRANS_END_ATTRIBUTE, m_formatter.FormatToRaw(operation.Transaction.EndTime));
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.DESCRIPTION, TRANS_DESCRIPTION_ATTRIBUTE, operation.Transaction.Description);
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.DURATION, TRANS_DURATION_ATTRIBUTE, operation.Transaction.Duration);
+			WriteAttribute(LSN_ATTRIBUTE, operation.Lsn);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.PreviousOperationLsn, PREVIOUS_LSN_ATTRIBUTE, operation.PreviousOperationLsn);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.OperationType, TYPE_ATTRIBUTE, ExportVisitorHelpers.GetOperationTypeName(operation.OperationType));
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.AffectedObjectSchema, AFFECTED_OBJECT_SCHEMA_ATTRIBUTE, operation.Table.SchemaName);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.AffectedObjectName, AFFECTED_OBJECT_NAME_ATTRIBUTE, operation.Table.Name);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.Username, USER_ATTRIBUTE, operation.Transaction.UserName);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.TransactionId, TRANS_ID_ATTRIBUTE,  operation.TransId);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.BeginTime, TRANS_BEGIN_ATTRIBUTE, m_formatter.FormatToRaw(operation.Transaction.BeginTime));
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.EndTime, TRANS_END_ATTRIBUTE, m_formatter.FormatToRaw(operation.Transaction.EndTime));
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.Description, TRANS_DESCRIPTION_ATTRIBUTE, operation.Transaction.Description);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.Duration, TRANS_DURATION_ATTRIBUTE, operation.Transaction.Duration);
 			// The reconstructed, partially_reconstructed, id_key and row_ordinal attributes are
 			// written on every DML operation, whatever columns are included. DDL operations never
 			// carry them.
 			WriteAttribute(RECONSTRUCTED_ATTRIBUTE, ExportVisitorHelpers.BoolToBit(rowReconstructed));
 			WriteAttribute(PARTIALLY_RECONSTRUCTED_ATTRIBUTE, ExportVisitorHelpers.BoolToBit(rowPartiallyReconstructed));
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.PAGEID, PAGE_ID_ATTRIBUTE,  operation.PageId);
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.SLOTID, SLOT_ID_ATTRIBUTE, operation.SlotId);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.PageId, PAGE_ID_ATTRIBUTE,  operation.PageId);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.SlotId, SLOT_ID_ATTRIBUTE, operation.SlotId);
 			WriteAttribute(ID_KEY_ATTRIBUTE, ExportVisitorHelpers.GetIdKey(operation.Table, row, clusteredIndexRow));
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.SPID, SPID_ATTRIBUTE, operation.Transaction.Spid);
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.STATE, STATE_ATTRIBUTE, ExportVisitorHelpers.GetTransactionStateName(operation.Transaction.State));
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.USERIDORSID, USER_ID_OR_SID_ATTRIBUTE, operation.Transaction.UserIdSid);
-			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.LOGONTIME, LOGON_TIME_ATTRIBUTE, m_formatter.FormatToRaw(operation.Transaction.LogOnTime));
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.Spid, SPID_ATTRIBUTE, operation.Transaction.Spid);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.State, STATE_ATTRIBUTE, ExportVisitorHelpers.GetTransactionStateName(operation.Transaction.State));
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.UserIdOrSid, USER_ID_OR_SID_ATTRIBUTE, operation.Transaction.UserIdSid);
+			WriteAttributeIfIncluded(LocalAuditorForLogClient.Column.LogOnTime, LOGON_TIME_ATTRIBUTE, m_formatter.FormatToRaw(operation.Transaction.LogOnTime));
 			WriteAttribute(ROW_ORDINAL_ATTRIBUTE, rowOrdinal);
 
 			// Flushing per header pushes written data to the file as each operation starts.
