@@ -91,8 +91,8 @@ END";
             // For "C:\out\export.sql" this gives "C:\out\exportDetails.dat" and
             // "C:\out\exportOperations.dat". These paths go into the BULK INSERT statements, so
             // they must be readable by the SQL Server that runs the script.
-            m_detailsFileName = string.Format("{0}\\{1}Details.dat", dirPath, baseName);
-            m_operationFileName = string.Format("{0}\\{1}Operations.dat", dirPath, baseName);
+            m_detailsFileName = Path.Combine(dirPath, baseName + "Details.dat");
+            m_operationFileName = Path.Combine(dirPath, baseName + "Operations.dat");
 
             // This value is written as the database key of the database row and of every operation
             // and detail line, so all of them must use this same value.
