@@ -21,7 +21,7 @@ namespace SelsaRen.Log
         EVERYTHING = uint.MaxValue
     }
 
-    public class LogException : Exception
+    public class LogException : EngineException
     {
         public LogException(string message) : base(message) { }
     }

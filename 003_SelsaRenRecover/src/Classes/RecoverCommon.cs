@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using Microsoft.Win32;
 using SelsaRen.Common.Db;
-using SelsaRen.Common.Dialogs;
 using SelsaRen.Common.Logging;
 using SelsaRen.Common.Misc;
 using SelsaRen.Log;

@@ -463,7 +463,7 @@ namespace SelsaRen.Recover.Classes
         private bool ValidateRecoveryAction()
         {
             // Writing a script needs no output server, so the version check is skipped.
-            if (Project.RecoveryAction == RecoveryAction.SaveToSqlScript)
+            if (Project.RecoveryAction == OutputType.CreateScript)
             {
                 return true;
             }

@@ -9,7 +9,7 @@ using System.Threading;
 using System.Windows.Forms;
 using SelsaRen.Engine;
 using SelsaRen.Log;
-using SelsaRen.Log.Database;
+using static SelsaRen.Log.Database;
 using SelsaRen.Recover.Classes;
 using SelsaRen.Recover.Properties;
 using DevExpress.Utils;

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Windows.Forms;
 using SelsaRen.Common.Db;
 using SelsaRen.Common.Editor;
-using SelsaRen.Common.Enums;
 using SelsaRen.Common.Logging;
 using SelsaRen.Common.UI;
 using SelsaRen.Common.UI.Controls;

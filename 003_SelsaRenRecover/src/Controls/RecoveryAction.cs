@@ -11,11 +11,9 @@ using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraLayout;
 
 using SelsaRen.Common.Db;
-using SelsaRen.Common.Settings;
 using SelsaRen.Common.UI.Controls;
 using SelsaRen.Common.UI.Forms;
 using SelsaRen.Recover.Classes;
-using SelsaRen.Recover.Configuration;
 using SelsaRen.Recover.Properties;
 
 namespace SelsaRen.Recover.Controls
