@@ -20,7 +20,7 @@ namespace SelsaRen.Activation.UI
         public static void Show(IWin32Window owner, ActivationManager manager, Image productImage, string serverInstanceName)
         {
             AssemblyName product = (Assembly.GetEntryAssembly() ?? typeof(AboutForm).Assembly).GetName();
-            string state = manager == null ? "unknown" : manager.State == ActivationState.Registered ? "activated" : "evaluation";
+            string state = manager != null && manager.State == ActivationState.Registered ? "activated" : "evaluation";
             string text = string.Format("{0} {1}{2}Licence: {3}{4}", Application.ProductName, product.Version,
                 Environment.NewLine, state, serverInstanceName == null ? "" : " on " + serverInstanceName);
             MessageBox.Show(owner, text, "About " + Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Information);

@@ -15,6 +15,7 @@ namespace SelsaRen.Common.UI.Controls
         private readonly TextBox m_password = new TextBox { Name = "txtPassword", UseSystemPasswordChar = true };
         private readonly TextBox m_database = new TextBox { Name = "txtDatabase" };
         private readonly TableLayoutPanel m_layout = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, AutoSize = true };
+        private readonly Label m_databaseLabel;
         private bool m_isServerOnly;
 
         public SqlServerDatasourceEditor()
@@ -27,7 +28,7 @@ namespace SelsaRen.Common.UI.Controls
             AddRow("Authentication:", m_authentication);
             AddRow("User name:", m_login);
             AddRow("Password:", m_password);
-            AddRow("Database:", m_database);
+            m_databaseLabel = AddRow("Database:", m_database);
             Controls.Add(m_layout);
         }
 
@@ -43,7 +44,7 @@ namespace SelsaRen.Common.UI.Controls
         public bool IsServerOnly
         {
             get { return m_isServerOnly; }
-            set { m_isServerOnly = value; m_database.Visible = m_layout.GetControlFromPosition(0, 4).Visible = !value; }
+            set { m_isServerOnly = value; m_database.Visible = m_databaseLabel.Visible = !value; }
         }
 
         public bool ServerFieldEnabled { get { return m_server.Enabled; } set { m_server.Enabled = value; } }
@@ -105,11 +106,13 @@ namespace SelsaRen.Common.UI.Controls
             }
         }
 
-        private void AddRow(string caption, Control field)
+        private Label AddRow(string caption, Control field)
         {
+            var label = new Label { Text = caption, AutoSize = true, Anchor = AnchorStyles.Left };
             field.Dock = DockStyle.Fill;
-            m_layout.Controls.Add(new Label { Text = caption, AutoSize = true, Anchor = AnchorStyles.Left });
+            m_layout.Controls.Add(label);
             m_layout.Controls.Add(field);
+            return label;
         }
     }
 }

@@ -153,6 +153,10 @@ namespace SelsaRen.Recover.Forms
 
         private static string ZipClientLogs(string clientDir)
         {
+            // No archive is made when there are no logs, so the caller opens the folder instead.
+            if (!Directory.Exists(clientDir) || Directory.GetFiles(clientDir).Length == 0)
+                return null;
+
             // store logs to zip in AppData
             string zipFileName = Path.Combine(RecoverCommon.DrasaNiaAppDataFolder, "DrasaNiaClientLogs.zip");
 
