@@ -12,7 +12,7 @@ using DevExpress.XtraLayout.Utils;
 
 namespace DevExpress.XtraLayout.Utils
 {
-	public enum LayoutVisibility { Always, Never, OnlyInCustomization, OnlyInRuntime }
+	public enum LayoutVisibility { Always, Never }
 
 	public struct Padding
 	{
@@ -27,11 +27,11 @@ namespace DevExpress.XtraLayout.Utils
 namespace DevExpress.XtraLayout
 {
 	/// <summary>Custom: MinSize/MaxSize (0 = no limit in that direction) bound the item.</summary>
-	public enum SizeConstraintsType { Default, SupportHorzAlignment, Custom }
+	public enum SizeConstraintsType { Default, Custom }
 	/// <summary>Stored only: each item uses its own TextSize.</summary>
-	public enum TextAlignModeGroup { UseParentOptions, AlignLocal, AlignWithChildren, CustomSize, AutoSize }
+	public enum TextAlignModeGroup { UseParentOptions, AlignLocal }
 	/// <summary>Stored only: each item uses its own TextSize.</summary>
-	public enum TextAlignModeItem { UseParentOptions, AutoSize, CustomSize }
+	public enum TextAlignModeItem { UseParentOptions, AutoSize }
 
 	/// <summary>
 	/// An item of a layout: a rectangle (Location/Size in design coordinates of its group) and
@@ -64,7 +64,7 @@ namespace DevExpress.XtraLayout
 
 		public LayoutVisibility Visibility { get => visibility; set { visibility = value; Changed(); } }
 
-		internal bool IsVisible => visibility != LayoutVisibility.Never && visibility != LayoutVisibility.OnlyInCustomization;
+		internal bool IsVisible => visibility != LayoutVisibility.Never;
 
 		internal virtual LayoutControl Owner => ParentGroup?.Owner;
 
@@ -86,6 +86,22 @@ namespace DevExpress.XtraLayout
 		{
 			int max = MaxLength(vertical);
 			return max > 0 && max == MinLength(vertical);
+		}
+
+		internal virtual void Scale(SizeF f)
+		{
+			Size S(Size v) => new Size((int)Math.Round(v.Width * f.Width), (int)Math.Round(v.Height * f.Height));
+			Location = new Point((int)Math.Round(Location.X * f.Width), (int)Math.Round(Location.Y * f.Height));
+			Size = S(Size);
+			MinSize = S(MinSize);
+			MaxSize = S(MaxSize);
+			TextSize = S(TextSize);
+			if (padding.HasValue)
+			{
+				Utils.Padding p = padding.Value;
+				padding = new Utils.Padding((int)Math.Round(p.Left * f.Width), (int)Math.Round(p.Top * f.Height),
+					(int)Math.Round(p.Right * f.Width), (int)Math.Round(p.Bottom * f.Height));
+			}
 		}
 
 		void ISupportInitialize.BeginInit() { }
@@ -174,6 +190,12 @@ namespace DevExpress.XtraLayout
 
 		internal override LayoutControl Owner => OwnerControl ?? base.Owner;
 
+		internal override void Scale(SizeF f)
+		{
+			base.Scale(f);
+			foreach (BaseLayoutItem item in Items) item.Scale(f);
+		}
+
 		internal override bool IsFixed(bool vertical)
 		{
 			if (base.IsFixed(vertical)) return true;
@@ -224,6 +246,13 @@ namespace DevExpress.XtraLayout
 
 		void ISupportInitialize.BeginInit() { }
 		void ISupportInitialize.EndInit() { PerformLayout(); }
+
+		/// <summary>Auto-scaling (font or DPI) scales the items' design rectangles with the controls.</summary>
+		protected override void ScaleControl(SizeF factor, BoundsSpecified specified)
+		{
+			base.ScaleControl(factor, specified);
+			if (root != null && (factor.Width != 1f || factor.Height != 1f)) root.Scale(factor);
+		}
 
 		protected override void OnLayout(LayoutEventArgs levent)
 		{
@@ -292,10 +321,6 @@ namespace DevExpress.XtraLayout
 						case Locations.Top:
 							li.LabelBounds = new Rectangle(r.X, r.Y, r.Width, th);
 							r.Y += th + d;
-							r.Height = Math.Max(0, r.Height - th - d);
-							break;
-						case Locations.Bottom:
-							li.LabelBounds = new Rectangle(r.X, r.Bottom - th, r.Width, th);
 							r.Height = Math.Max(0, r.Height - th - d);
 							break;
 						default:

@@ -17,7 +17,7 @@ using DevExpress.XtraTreeList.Nodes;
 namespace DevExpress.XtraTreeList.Data
 {
 	/// <summary>Stored only: cell values come from the data source.</summary>
-	public enum UnboundColumnType { Bound, Integer, Decimal, DateTime, String, Boolean, Object }
+	public enum UnboundColumnType { Bound }
 }
 
 namespace DevExpress.XtraTreeList.Columns
@@ -59,8 +59,7 @@ namespace DevExpress.XtraTreeList.Nodes
 	public class TreeListNodes : IEnumerable<TreeListNode>
 	{
 		internal readonly List<TreeListNode> List = new List<TreeListNode>();
-		public int Count => List.Count;
-		public TreeListNode this[int index] => List[index];
+		internal int Count => List.Count;
 		public IEnumerator<TreeListNode> GetEnumerator() => List.GetEnumerator();
 		IEnumerator IEnumerable.GetEnumerator() => List.GetEnumerator();
 	}
@@ -77,16 +76,16 @@ namespace DevExpress.XtraTreeList.Nodes
 		}
 
 		internal readonly object Record;
-		public TreeList TreeList { get; }
-		public TreeListNode ParentNode { get; }
-		public int Level { get; }
+		internal TreeList TreeList { get; }
+		internal TreeListNode ParentNode { get; }
+		internal int Level { get; }
 		public TreeListNodes Nodes { get; } = new TreeListNodes();
 		public bool HasChildren => Nodes.Count > 0;
 
-		public CheckState CheckState { get => checkState; set { checkState = value; TreeList.Invalidate(); } }
+		internal CheckState CheckState { get => checkState; set { checkState = value; TreeList.Invalidate(); } }
 		/// <summary>True only when fully checked (not indeterminate).</summary>
-		public bool Checked { get => checkState == CheckState.Checked; set => CheckState = value ? CheckState.Checked : CheckState.Unchecked; }
-		public bool Expanded { get => expanded; set { expanded = value; TreeList.LayoutChanged(); } }
+		public bool Checked => checkState == CheckState.Checked;
+		internal bool Expanded { get => expanded; set { expanded = value; TreeList.LayoutChanged(); } }
 
 		internal IEnumerable<TreeListNode> SelfAndDescendants()
 		{
@@ -99,8 +98,10 @@ namespace DevExpress.XtraTreeList.Nodes
 
 namespace DevExpress.XtraTreeList
 {
-	public enum ShowButtonModeEnum { Default, ShowAlways, ShowForFocusedRow, ShowForFocusedCell, ShowOnlyInEditor }
-	public enum DrawFocusRectStyle { None, CellFocus, RowFocus, RowFullFocus }
+	/// <summary>Stored only: editor buttons are always drawn.</summary>
+	public enum ShowButtonModeEnum { Default, ShowAlways }
+	/// <summary>None: no focus rectangle on the focused row.</summary>
+	public enum DrawFocusRectStyle { RowFocus, None }
 
 	public class VirtualTreeGetChildNodesInfo
 	{
@@ -121,10 +122,6 @@ namespace DevExpress.XtraTreeList
 	/// <summary>Never raised: this stand-in has no in-place text editing.</summary>
 	public class VirtualTreeSetCellValueInfo
 	{
-		public VirtualTreeSetCellValueInfo(object node, TreeListColumn column, object newCellData) { Node = node; Column = column; NewCellData = newCellData; }
-		public object Node { get; }
-		public TreeListColumn Column { get; }
-		public object NewCellData { get; }
 	}
 
 	public class NodeEventArgs : EventArgs
@@ -146,8 +143,7 @@ namespace DevExpress.XtraTreeList
 
 	public class GetCustomNodeCellStyleEventArgs : NodeEventArgs
 	{
-		public GetCustomNodeCellStyleEventArgs(TreeListNode node, TreeListColumn column, AppearanceObject appearance) : base(node) { Column = column; Appearance = appearance; }
-		public TreeListColumn Column { get; }
+		public GetCustomNodeCellStyleEventArgs(TreeListNode node, AppearanceObject appearance) : base(node) { Appearance = appearance; }
 		public AppearanceObject Appearance { get; }
 	}
 
@@ -155,11 +151,8 @@ namespace DevExpress.XtraTreeList
 
 	public class CustomDrawNodeCellEventArgs : NodeEventArgs
 	{
-		public CustomDrawNodeCellEventArgs(TreeListNode node, TreeListColumn column, Graphics graphics, Rectangle bounds) : base(node)
-		{ Column = column; Graphics = graphics; Bounds = bounds; }
+		public CustomDrawNodeCellEventArgs(TreeListNode node, TreeListColumn column) : base(node) { Column = column; }
 		public TreeListColumn Column { get; }
-		public Graphics Graphics { get; }
-		public Rectangle Bounds { get; }
 		/// <summary>True: the cell's default drawing is skipped.</summary>
 		public bool Handled { get; set; }
 	}
@@ -219,7 +212,7 @@ namespace DevExpress.XtraTreeList
 	public class TreeListOptionsView
 	{
 		/// <summary>None: no focus rectangle.</summary>
-		public DrawFocusRectStyle FocusRectStyle { get; set; } = DrawFocusRectStyle.CellFocus;
+		public DrawFocusRectStyle FocusRectStyle { get; set; }
 		public bool ShowCheckBoxes { get; set; }
 		/// <summary>True: a header row shows column captions.</summary>
 		public bool ShowColumns { get; set; } = true;
@@ -301,7 +294,7 @@ namespace DevExpress.XtraTreeList
 		public TreeListNode FocusedNode
 		{
 			get => focused;
-			set { focused = value; EnsureVisible(value); Invalidate(); }
+			private set { focused = value; EnsureVisible(value); Invalidate(); }
 		}
 
 		void ISupportInitialize.BeginInit() { }
@@ -517,7 +510,7 @@ namespace DevExpress.XtraTreeList
 				{
 					TreeListColumn column = columns[c].Key;
 					var cell = new Rectangle(columns[c].Value.X, y, columns[c].Value.Width, rowH);
-					var custom = new CustomDrawNodeCellEventArgs(node, column, g, cell);
+					var custom = new CustomDrawNodeCellEventArgs(node, column);
 					CustomDrawNodeCell?.Invoke(this, custom);
 					if (!custom.Handled) DrawCell(g, node, column, cell, c == 0, textColor);
 					if (OptionsView.ShowVertLines && c > 0) g.DrawLine(SystemPens.ControlLight, cell.X, cell.Y, cell.X, cell.Bottom);
@@ -585,7 +578,7 @@ namespace DevExpress.XtraTreeList
 			}
 
 			var appearance = new AppearanceObject();
-			NodeCellStyle?.Invoke(this, new GetCustomNodeCellStyleEventArgs(node, column, appearance));
+			NodeCellStyle?.Invoke(this, new GetCustomNodeCellStyleEventArgs(node, appearance));
 			Font font = appearance.GetFont(Font);
 			if (appearance.Options.UseBackColor) using (var b = new SolidBrush(appearance.BackColor)) g.FillRectangle(b, cell);
 			TextRenderer.DrawText(g, CellText(node, column), font, Rectangle.Inflate(text, -2, 0),

@@ -8,24 +8,26 @@ using System.Windows.Forms;
 namespace DevExpress.Utils
 {
 	public enum DefaultBoolean { True, False, Default }
-	public enum HorzAlignment { Default, Near, Center, Far }
-	public enum VertAlignment { Default, Top, Center, Bottom }
-	public enum WordWrap { Default, Wrap, NoWrap }
-	public enum Locations { Default, Left, Top, Right, Bottom }
+	public enum HorzAlignment { Default, Center, Far }
+	/// <summary>Stored only: texts are centred vertically.</summary>
+	public enum VertAlignment { Default, Center }
+	/// <summary>Wrap: a gallery description wraps (it is wrapped by default too).</summary>
+	public enum WordWrap { Default, Wrap }
+	/// <summary>Where a layout item's text (Right; Default is left) or a gallery item's image (Top) goes.</summary>
+	public enum Locations { Default, Top, Right }
 	public enum ToolTipStyle { Default, Windows7 }
-	public enum ToolTipType { Default, Standard, SuperTip, Flyout }
+	public enum ToolTipType { Default, SuperTip }
 
 	/// <summary>Which appearance settings are in force.</summary>
 	public class AppearanceOptions
 	{
 		internal event EventHandler Changed;
-		bool useFont, useForeColor, useBackColor, useTextOptions, useImage;
+		bool useFont, useForeColor, useBackColor, useTextOptions;
 		void Set(ref bool field, bool value) { if (field != value) { field = value; Changed?.Invoke(this, EventArgs.Empty); } }
 		public bool UseFont { get => useFont; set => Set(ref useFont, value); }
 		public bool UseForeColor { get => useForeColor; set => Set(ref useForeColor, value); }
 		public bool UseBackColor { get => useBackColor; set => Set(ref useBackColor, value); }
 		public bool UseTextOptions { get => useTextOptions; set => Set(ref useTextOptions, value); }
-		public bool UseImage { get => useImage; set => Set(ref useImage, value); }
 	}
 
 	public class TextOptions
@@ -35,22 +37,12 @@ namespace DevExpress.Utils
 		public HorzAlignment HAlignment { get => h; set { h = value; Changed?.Invoke(this, EventArgs.Empty); } }
 		public VertAlignment VAlignment { get => v; set { v = value; Changed?.Invoke(this, EventArgs.Empty); } }
 		public WordWrap WordWrap { get => w; set { w = value; Changed?.Invoke(this, EventArgs.Empty); } }
-
-		/// <summary>Maps the alignments to a WinForms ContentAlignment (near/top when unset).</summary>
-		internal ContentAlignment ToContentAlignment(ContentAlignment fallback)
-		{
-			if (h == HorzAlignment.Default && v == VertAlignment.Default) return fallback;
-			int col = h == HorzAlignment.Center ? 1 : h == HorzAlignment.Far ? 2 : 0;
-			int row = v == VertAlignment.Center ? 1 : v == VertAlignment.Bottom ? 2 : 0;
-			if (v == VertAlignment.Default) row = fallback >= ContentAlignment.BottomLeft ? 2 : fallback >= ContentAlignment.MiddleLeft ? 1 : 0;
-			return (ContentAlignment)(1 << (row * 4 + col));
-		}
 	}
 
 	/// <summary>Font, colours, image and text layout of a control; owners listen to Changed and apply it.</summary>
 	public class AppearanceObject
 	{
-		public event EventHandler Changed;
+		internal event EventHandler Changed;
 		Font font; Color foreColor, backColor; Image image; ContentAlignment imageAlign = ContentAlignment.MiddleLeft;
 		float fontSizeDelta; FontStyle fontStyleDelta;
 
@@ -70,7 +62,8 @@ namespace DevExpress.Utils
 		public Font Font { get => font; set { font = value; Options.UseFont = value != null; OnChanged(); } }
 		public Color ForeColor { get => foreColor; set { foreColor = value; Options.UseForeColor = !value.IsEmpty; OnChanged(); } }
 		public Color BackColor { get => backColor; set { backColor = value; Options.UseBackColor = !value.IsEmpty; OnChanged(); } }
-		public Image Image { get => image; set { image = value; Options.UseImage = value != null; OnChanged(); } }
+		/// <summary>A label draws it beside or behind its text.</summary>
+		public Image Image { get => image; set { image = value; OnChanged(); } }
 		public ContentAlignment ImageAlign { get => imageAlign; set { imageAlign = value; OnChanged(); } }
 		/// <summary>Points added to the owner's font size.</summary>
 		public float FontSizeDelta { get => fontSizeDelta; set { fontSizeDelta = value; OnChanged(); } }
@@ -80,7 +73,7 @@ namespace DevExpress.Utils
 		Font cachedFrom, cachedFont;
 
 		/// <summary>The font to draw with, given the owner's (parent) font.</summary>
-		public Font GetFont(Font baseFont)
+		internal Font GetFont(Font baseFont)
 		{
 			Font f = Options.UseFont && font != null ? font : baseFont;
 			if (f == null) return null;
@@ -151,18 +144,15 @@ namespace DevExpress.Utils
 
 	public class HyperlinkClickEventArgs : EventArgs
 	{
-		public HyperlinkClickEventArgs(string text) { Text = text; }
-		/// <summary>The clicked link text.</summary>
-		public string Text { get; }
 	}
 
 	public delegate void HyperlinkClickEventHandler(object sender, HyperlinkClickEventArgs e);
 
-	/// <summary>Keyboard shortcut of an editor button (kept, not bound to keys).</summary>
+	/// <summary>Keyboard shortcut of an editor button (stored only: not bound to keys).</summary>
 	public class KeyShortcut
 	{
-		public KeyShortcut(Keys key) { Key = key; }
-		public Keys Key { get; }
+		readonly Keys key;
+		public KeyShortcut(Keys key) { this.key = key; }
 	}
 
 	/// <summary>Designer image stream; a plain holder (images are added with AddImage).</summary>
@@ -235,5 +225,5 @@ namespace DevExpress.Utils
 namespace DevExpress.Utils.Drawing
 {
 	/// <summary>How gallery item images are sized (stored only: images are drawn at their own size).</summary>
-	public enum ImageLayoutMode { Default, Stretch, ZoomInside, AutoSize }
+	public enum ImageLayoutMode { Default, AutoSize }
 }

@@ -52,6 +52,14 @@ namespace SelsaRen.Tests
             }
         }
 
+        /// <summary>
+        /// The evaluation notice shows once per server instance and process; this forgets them.
+        /// </summary>
+        public static void ForgetEvaluationNotices()
+        {
+            ((System.Collections.ArrayList)typeof(RecoverCommon).GetField("s_serverInstancesUnderEvaluation", ANY).GetValue(null)).Clear();
+        }
+
         public static T Get<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, ANY).GetValue(owner);
@@ -59,7 +67,7 @@ namespace SelsaRen.Tests
 
         public static void Call(object owner, string method, params object[] arguments)
         {
-            owner.GetType().GetMethod(method, ANY).Invoke(owner, arguments);
+            owner.GetType().GetMethods(ANY).Single(m => m.Name == method && m.GetParameters().Length == arguments.Length).Invoke(owner, arguments);
         }
 
         /// <summary>

@@ -124,6 +124,7 @@ namespace SelsaRen.Tests
             for (int i = 0; i < buttons.Length; i++)
                 Gui.Run(null, form =>
                 {
+                    Gui.ForgetEvaluationNotices();
                     var notices = Gui.Dialogs(() => Gui.Click(form, buttons[i]));
                     WizardModel model = Gui.Get<Wizard>(form, "wizardControl").Model;
                     Assert.Equal(types[i], model.Project.RecoveryType);
@@ -143,6 +144,7 @@ namespace SelsaRen.Tests
                 Control login = Gui.Get<Control>(wizard, "usrLogin");
                 Gui.Find(login, "txtServer").Text = Instance.Server;
                 Gui.Find(login, "txtDatabase").Text = name;
+                Gui.ForgetEvaluationNotices();
                 var notices = Gui.Dialogs(() => Gui.Get<Button>(wizard, "btnNext").PerformClick());
                 Assert.Contains(notices, n => n.Contains("evaluation mode"));
                 Assert.Equal(WizardStep.TableSelection, wizard.Model.CurrentStep);

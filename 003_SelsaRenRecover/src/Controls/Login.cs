@@ -27,7 +27,7 @@ namespace SelsaRen.Recover.Controls
 
         public override bool ValidateAndSaveData()
         {
-            if (!m_editor.ValidateUserInput(false))
+            if (!m_editor.ValidateUserInput(false) || !m_editor.CheckConnection())
                 return false;
             Model.Project.Session.Clone(m_editor);
             OnUpdateUAC?.Invoke(new SqlServerName(m_editor.ServerName, null).IsLocalServer);
