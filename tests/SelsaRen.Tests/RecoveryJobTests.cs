@@ -129,6 +129,12 @@ namespace SelsaRen.Tests
                 script = SaveScript();
                 Finish();
                 Assert.Equal(1ul, Model.Project.RowsRecovered);
+                Control results = Page<Control>("processRecovery");
+                Assert.Equal("1", Gui.Get<Control>(results, "lblDataCount").Text);
+                Gui.Call(results, "llblFile_HyperlinkClick", null, null);
+                Form viewer = Application.OpenForms.Cast<Form>().Single(f => f.Text.StartsWith(script));
+                Assert.Contains("VALUES ('gone')", viewer.Controls.OfType<TextBox>().Single().Text);
+                viewer.Close();
             });
             Assert.Contains("INSERT INTO [sales].[Notes] ([Text]) VALUES ('gone')", Script(script));
             Assert.Contains("only every 10th row has been recovered", Script(script));
