@@ -31,6 +31,7 @@ namespace SelsaRen.Tests
             Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", opener);
             Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
             Environment.SetEnvironmentVariable("SELSAREN_MAIL_OUTBOX", Outbox);
+            System.Threading.ThreadPool.SetMinThreads(16, 16);
         }
 
         public static string LogFolder
@@ -104,6 +105,26 @@ namespace SelsaRen.Tests
                 timer.Stop();
             }
             return texts;
+        }
+
+        /// <summary>
+        /// Runs the window's message loop, as the program does, until the condition holds, for a
+        /// minute at most.
+        /// </summary>
+        public static bool WaitFor(Func<bool> condition)
+        {
+            var loop = new ApplicationContext();
+            var timer = new Timer { Interval = 50 };
+            var limit = DateTime.Now.AddMinutes(1);
+            timer.Tick += delegate
+            {
+                if (condition() || DateTime.Now > limit)
+                    loop.ExitThread();
+            };
+            timer.Start();
+            Application.Run(loop);
+            timer.Stop();
+            return condition();
         }
 
         public static Control Find(Control parent, string name)

@@ -103,12 +103,7 @@ namespace SelsaRen.Tests
             Next();
             Assert.Equal(WizardStep.RecoveryResults, Model.CurrentStep);
             var home = Gui.Get<DevExpress.XtraBars.Ribbon.RibbonPageGroup>(m_form, "rpgHome");
-            for (int i = 0; i < 300 && !home.Enabled; i++)
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
-            }
-            Assert.True(home.Enabled);
+            Assert.True(Gui.WaitFor(() => home.Enabled));
         }
 
         private static string Script(string file)
@@ -151,8 +146,7 @@ namespace SelsaRen.Tests
                 Gui.Call(Page<Control>("additionalSourcesPrompt"), "SelectOptioon", true);
                 Assert.Equal(WizardStep.Datasources, Model.CurrentStep);
                 Control sources = Page<Control>("datasourceSelection");
-                for (int i = 0; i < 300 && Gui.Get<Control>(sources, "tlpProgress").Visible; i++)
-                    Application.DoEvents();
+                Assert.True(Gui.WaitFor(() => !Gui.Get<Control>(sources, "tlpProgress").Visible));
                 Next();
 
                 Control range = Page<Control>("timeRange");
