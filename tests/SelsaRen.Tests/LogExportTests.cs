@@ -100,7 +100,7 @@ namespace SelsaRen.Tests
         [Fact]
         public void Csv()
         {
-            string[] lines = Export(new CsvExportVisitor(FilePath("log.csv"), false, "SelsaRen Log", null), "log.csv").Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+            string[] lines = Export(new CsvExportVisitor(FilePath("log.csv"), false, "SelsaRen Log", new ExportVisitorColumns()), "log.csv").Split(new[] { Environment.NewLine }, StringSplitOptions.None);
             string inserted = lines.Single(l => l.Contains("\"INSERTED\""));
             Assert.Equal(Array.IndexOf(lines[1].Split(','), "\"Operation/Script\""), Array.IndexOf(inserted.Split(','), "\"INSERTED\""));
             Assert.EndsWith("\"INSERTED\",\"3\",\"Cy\",\"NULL\",\"1\",\"0xAB01\"", inserted);
@@ -176,7 +176,9 @@ namespace SelsaRen.Tests
             Assert.Contains("INSERT INTO [dbo].[Orders] ([Id], [Customer], [Note], [Paid]) VALUES (2, N'Bob', (N'note') COLLATE SQL_Latin1_General_CP1_CI_AS, 0)", undo);
             Assert.True(undo.IndexOf("DROP COLUMN [X]") < undo.IndexOf("DELETE FROM"));
 
-            string redo = Export(new RedoSqlExportVisitor(FilePath("redo.sql"), false, "SelsaRen Log"), "redo.sql");
+            var redoVisitor = new RedoSqlExportVisitor(FilePath("redo.sql"), false, "SelsaRen Log");
+            string redo = Export(redoVisitor, "redo.sql");
+            Assert.False(redoVisitor.SomeOperationsNotProcessed);
             Assert.Contains("INSERT INTO [dbo].[Orders] ([Id], [Customer], [Note], [Paid]) VALUES (3, N'Cy', NULL, 1)", redo);
             Assert.Contains("UPDATE [dbo].[Orders] SET [Customer] = N'Ann O''Neil' WHERE [Id] = 1", redo);
             Assert.Contains("DELETE FROM [dbo].[Orders] WHERE [Id] = 2", redo);
@@ -214,10 +216,23 @@ namespace SelsaRen.Tests
             XDocument xml = XDocument.Parse(Export(new XmlExportVisitor(FilePath("bad.xml"), false, "SelsaRen Log", null), "bad.xml", operations.Take(2)));
             Assert.Equal("0", (string)xml.Root.Elements("operation").First().Attribute("reconstructed"));
 
-            string redo = Export(new RedoSqlExportVisitor(FilePath("bad.sql"), false, "SelsaRen Log"), "bad.sql", operations);
+            var redoVisitor = new RedoSqlExportVisitor(FilePath("bad.sql"), false, "SelsaRen Log");
+            string redo = Export(redoVisitor, "bad.sql", operations);
+            Assert.True(redoVisitor.SomeOperationsNotProcessed);
             Assert.Contains("ROW COULD NOT BE RECONSTRUCTED", redo);
             Assert.Contains("RECORD CHANGE HISTORY COULD NOT BE RECONSTRUCTED", redo);
             Assert.Contains("UNDO/REDO CANNOT BE GENERATED FOR OPERATIONS ON NONEXISTENT TABLES", redo);
+        }
+
+        [Fact]
+        public void XmlValuesKeepEveryNode()
+        {
+            string data = FilePath("docs.mdf");
+            File.WriteAllText(data, "table\t5\tdbo\tDocs\ncolumn\t5\tId\tint\tpk\ncolumn\t5\tBody\txml\tnull\n");
+            ITable docs = SelsaRen.Log.Engine.CreateOfflineDatabase(new[] { new SourceProperties(SourceType.DetachedDataFile, data) }.ToList().AsReadOnly()).Tables.Single();
+            var row = new Row(docs, new[] { new Field((Column)docs.Columns[0], 1), new Field((Column)docs.Columns[1], "<a/>text &amp; more<b>B</b><c/>") });
+            string redo = Export(new RedoSqlExportVisitor(FilePath("xml.sql"), false, "SelsaRen Log"), "xml.sql", new[] { In(new InsertRowOperation(row), 1, 1, docs) });
+            Assert.Contains("VALUES (1, (N'<a />text &amp; more<b>B</b><c />'))", redo);
         }
     }
 }
