@@ -13,7 +13,7 @@ namespace SelsaRen.Engine
 {
     internal sealed class StoredTable : ITable
     {
-        private readonly List<Column> m_columns = new List<Column>();
+        private readonly List<IColumn> m_columns = new List<IColumn>();
 
         public int Id { get; set; }
         public string Name { get; set; }
@@ -21,10 +21,10 @@ namespace SelsaRen.Engine
         public string FullName { get { return string.Format("[{0}].[{1}]", SchemaName, Name); } }
         public bool IsSystemTable { get; set; }
         public bool IsDropped { get; set; }
-        public ReadOnlyCollection<IColumn> Columns { get { return m_columns.Cast<IColumn>().ToList().AsReadOnly(); } }
-        public ReadOnlyCollection<int> ColumnIds { get { return m_columns.Select(c => c.Id).ToList().AsReadOnly(); } }
-        public bool HasIdentityColumn { get { return m_columns.Any(c => c.IsIdentity); } }
-        public bool HasPrimaryKey { get { return m_columns.Any(c => c.IsPrimaryKey); } }
+        public ReadOnlyCollection<IColumn> Columns { get { return m_columns.AsReadOnly(); } }
+        public ReadOnlyCollection<int> ColumnIds { get { return m_columns.Select(c => ((Column)c).Id).ToList().AsReadOnly(); } }
+        public bool HasIdentityColumn { get { return m_columns.Any(c => ((Column)c).IsIdentity); } }
+        public bool HasPrimaryKey { get { return m_columns.Any(c => ((Column)c).IsPrimaryKey); } }
         public bool HasClusteredIndex { get { return HasPrimaryKey; } }
         public List<Row> Rows = new List<Row>(), DeletedRows = new List<Row>(), TruncatedRows = new List<Row>();
         public List<byte[]> Blobs = new List<byte[]>(), DeletedBlobs = new List<byte[]>();
@@ -39,7 +39,7 @@ namespace SelsaRen.Engine
         {
             if (values.Count > m_columns.Count)
                 throw new FormatException(string.Format("{0} values for the {1} columns of {2}", values.Count, m_columns.Count, FullName));
-            return new Row(this, values.Select((v, i) => new Field(m_columns[i], Values.Parse(m_columns[i].Type, v))));
+            return new Row(this, values.Select((v, i) => new Field((Column)m_columns[i], Values.Parse(m_columns[i].Type, v))));
         }
     }
 
