@@ -130,11 +130,7 @@ namespace SelsaRen.Log
 
         public bool IsServerLocal
         {
-            get
-            {
-                string machine = ServerNetBiosName;
-                return machine == "." || machine.Equals("localhost", StringComparison.OrdinalIgnoreCase) || machine.Equals(Environment.MachineName, StringComparison.OrdinalIgnoreCase);
-            }
+            get { return new SelsaRen.Engine.Communication.SqlServerName(ServerInstanceName, ServerNetBiosName).IsLocalServer; }
         }
 
         public DatabaseRecoveryMode DatabaseRecoveryModel

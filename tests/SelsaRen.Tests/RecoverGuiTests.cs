@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using SelsaRen.Activation.UI;
 using SelsaRen.Recover.Classes;
@@ -14,13 +13,6 @@ namespace SelsaRen.Tests
     [Collection("gui")]
     public class RecoverGuiTests
     {
-        private static string WaitForLines(string file, int count)
-        {
-            for (int i = 0; i < 100 && (!File.Exists(file) || File.ReadAllLines(file).Length < count); i++)
-                Thread.Sleep(100);
-            return File.Exists(file) ? File.ReadAllText(file) : "";
-        }
-
         [Fact]
         public void MainWindowShowsItsRibbonAndStatusBar()
         {
@@ -81,7 +73,8 @@ namespace SelsaRen.Tests
                     Gui.Click(form, button);
             });
             var topics = new[] { "https://support.example/recover/help", "https://support.example/recover/support", "https://support.example/recover", "https://support.example/contact" };
-            Assert.Equal(topics.OrderBy(t => t), WaitForLines(Gui.Opened, 4).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).OrderBy(t => t));
+            Assert.True(Gui.WaitFor(() => File.Exists(Gui.Opened) && File.ReadAllLines(Gui.Opened).Length >= 4));
+            Assert.Equal(topics.OrderBy(t => t), File.ReadAllText(Gui.Opened).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).OrderBy(t => t));
         }
 
         [Fact]
