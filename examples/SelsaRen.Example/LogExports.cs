@@ -15,24 +15,24 @@ namespace SelsaRen.Example
     {
         const string PRODUCT = "SelsaRen Log";
 
-        public static void Run(ITable orders, string folder)
+        public static void Run(ITable orders, string folder, bool evaluation)
         {
             ILogOperation[] operations = Operations(orders);
             var database = new SelsaRen.Common.Db.Database(new CurrentSession { ServerName = "localhost", DatabaseName = "LogExport" });
             string errors = Path.Combine(folder, "export-errors.txt");
-            Export(new CsvExportVisitor(Path.Combine(folder, "operations.csv"), false, PRODUCT, null), operations);
-            Export(new SqlExportVisitor(Path.Combine(folder, "operations.sql"), false, PRODUCT, null), operations);
-            Export(new SqlDatabaseExportVisitor(database, errors, false, PRODUCT, null), operations);
-            Export(new BeforeAfterSqlExportVisitor(Path.Combine(folder, "before-after.sql"), false, PRODUCT), operations);
-            Export(new BeforeAfterDatabaseExportVisitor(database, PRODUCT, errors, false), operations);
-            Export(new BeforeAfterSqlBulkExportVisitor(Path.Combine(folder, "before-after-bulk.sql"), false, PRODUCT, null), operations);
-            Export(new BulkExportVisitor(Path.Combine(folder, "bulk.sql"), false, PRODUCT, null), operations);
-            Export(new XmlExportVisitor(Path.Combine(folder, "operations.xml"), false, PRODUCT, null), operations);
-            Export(new HtmlExportVisitor(Path.Combine(folder, "operations.html"), false, PRODUCT, null), operations);
-            Export(new UndoSqlExportVisitor(Path.Combine(folder, "undo.sql"), false, PRODUCT), operations);
-            Export(new RedoSqlExportVisitor(Path.Combine(folder, "redo.sql"), false, PRODUCT), operations);
-            Export(new UndoDdlSqlExportVisitor(Path.Combine(folder, "undo-ddl.sql"), false, PRODUCT), operations);
-            Export(new RedoDdlSqlExportVisitor(Path.Combine(folder, "redo-ddl.sql"), false, PRODUCT), operations);
+            Export(new CsvExportVisitor(Path.Combine(folder, "operations.csv"), evaluation, PRODUCT, null), operations);
+            Export(new SqlExportVisitor(Path.Combine(folder, "operations.sql"), evaluation, PRODUCT, null), operations);
+            Export(new SqlDatabaseExportVisitor(database, errors, evaluation, PRODUCT, null), operations);
+            Export(new BeforeAfterSqlExportVisitor(Path.Combine(folder, "before-after.sql"), evaluation, PRODUCT), operations);
+            Export(new BeforeAfterDatabaseExportVisitor(database, PRODUCT, errors, evaluation), operations);
+            Export(new BeforeAfterSqlBulkExportVisitor(Path.Combine(folder, "before-after-bulk.sql"), evaluation, PRODUCT, null), operations);
+            Export(new BulkExportVisitor(Path.Combine(folder, "bulk.sql"), evaluation, PRODUCT, null), operations);
+            Export(new XmlExportVisitor(Path.Combine(folder, "operations.xml"), evaluation, PRODUCT, null), operations);
+            Export(new HtmlExportVisitor(Path.Combine(folder, "operations.html"), evaluation, PRODUCT, null), operations);
+            Export(new UndoSqlExportVisitor(Path.Combine(folder, "undo.sql"), evaluation, PRODUCT), operations);
+            Export(new RedoSqlExportVisitor(Path.Combine(folder, "redo.sql"), evaluation, PRODUCT), operations);
+            Export(new UndoDdlSqlExportVisitor(Path.Combine(folder, "undo-ddl.sql"), evaluation, PRODUCT), operations);
+            Export(new RedoDdlSqlExportVisitor(Path.Combine(folder, "redo-ddl.sql"), evaluation, PRODUCT), operations);
         }
 
         static void Export(LogExportVisitor visitor, ILogOperation[] operations)

@@ -31,17 +31,21 @@ namespace SelsaRen.Example
 
             foreach (IBackup backup in SelsaRen.Log.Engine.CreateBackupSource(backupFile))
             {
-                OfflineDatabase offline = SelsaRen.Log.Engine.CreateOfflineDatabase(backup);
-                Console.WriteLine("Backup set {0} of {1} ({2}, {3:d}): {4} table(s)", backup.Position, backup.DatabaseName, backup.Type, backup.EndDate, new System.Collections.Generic.List<ITable>(offline.Tables).Count);
+                Console.WriteLine("Backup set {0} of {1} ({2}, {3:d})", backup.Position, backup.DatabaseName, backup.Type, backup.EndDate);
+                if (backup.Type == BackupType.Database)
+                    Console.WriteLine("  offline database: {0} table(s)", SelsaRen.Log.Engine.CreateOfflineDatabase(backup).Tables.Count());
             }
 
-            var visitor = new RecoverVisitor(null, Path.GetFileNameWithoutExtension(dataFile), output, false, false, SqlServerVersion.Sql2016);
+            // As the GUI's evaluation check: no registered licence means evaluation.
+            bool evaluation = EngineActivationManager.CreateRecoverActivationManager(null).State != SelsaRen.Activation.ActivationState.Registered;
+            var visitor = new RecoverVisitor(null, Path.GetFileNameWithoutExtension(dataFile), output, evaluation, false, SqlServerVersion.Sql2016);
             visitor.Open();
             var sources = new ReadOnlyCollection<SourceProperties>(new[] { new SourceProperties(SourceType.DetachedDataFile, dataFile) });
             using (RecoveryWizard wizard = SelsaRen.Log.Engine.CreateRecoveryWizard(null))
                 wizard.RecoverLostData(sources, SqlServerVersion.Sql2016, visitor);
             visitor.Close();
-            LogExports.Run(SelsaRen.Log.Engine.CreateOfflineDatabase(sources).Tables.First(), Path.GetDirectoryName(Path.GetFullPath(output)));
+            var shop = new ReadOnlyCollection<SourceProperties>(new[] { new SourceProperties(SourceType.DetachedDataFile, Path.Combine(sample, "Shop.mdf")) });
+            LogExports.Run(SelsaRen.Log.Engine.CreateOfflineDatabase(shop).Tables.First(t => t.Name == "Orders"), Path.GetDirectoryName(Path.GetFullPath(output)), evaluation);
             SelsaRen.Log.Engine.ReleaseMemory();
             Console.WriteLine("{0} table(s) and {1} row(s) recovered into {2}", visitor.ObjectsRecovered, visitor.RowsRecovered, output);
             return 0;

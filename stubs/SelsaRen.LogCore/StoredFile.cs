@@ -287,9 +287,9 @@ namespace SelsaRen.Engine
                 case DatabaseFieldType.NChar: case DatabaseFieldType.NVarChar: case DatabaseFieldType.NText: case DatabaseFieldType.SysName: case DatabaseFieldType.Xml:
                     return Utility.PrepareStringForSqlOutput((string)value, false);
                 case DatabaseFieldType.Date:
-                    return ((DateTime)value).ToString("'yyyy-MM-dd'", CultureInfo.InvariantCulture);
+                    return "'" + ((DateTime)value).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + "'";
                 case DatabaseFieldType.DateTime: case DatabaseFieldType.DateTime2: case DatabaseFieldType.SmallDateTime:
-                    return ((DateTime)value).ToString("'yyyy-MM-ddTHH:mm:ss.fff'", CultureInfo.InvariantCulture);
+                    return "'" + ((DateTime)value).ToString("yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.InvariantCulture) + "'";
                 case DatabaseFieldType.Time: case DatabaseFieldType.DateTimeOffset: case DatabaseFieldType.UniqueIdentifier:
                     return "'" + ToText(value) + "'";
                 case DatabaseFieldType.Float:

@@ -38,7 +38,7 @@ namespace SelsaRen.Tests
                 "blob\t1\t0x414243\ndeletedblob\t1\t0x444546\n" +
                 "table\t2\tsales\tNotes\ncolumn\t2\tText\tvarchar(20)\tnull\n" +
                 "deleted\t2\tnote\ntruncated\t2\tgone\n" +
-                "table\t3\tdbo\tOld\tdropped\ncolumn\t3\tCode\tchar(3)\nrow\t3\tabc\n");
+                "table\t3\tdbo\tOld\tdropped\ncolumn\t3\tCode\tchar(3)\ncolumn\t3\tAt\tdatetime\nrow\t3\tabc\t2026-11-30T08:30:15.250\n");
             File.WriteAllText(Path.Combine(folder, name + "_log.ldf"),
                 "delete\t2026-12-01T10:00:00\t1\t5\tEve\t\\N\t1\t0x05\n" +
                 "delete\t2026-12-05T10:00:00\t1\t6\tFay\t\\N\t0\t0x06\n" +

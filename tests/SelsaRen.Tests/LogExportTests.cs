@@ -56,11 +56,11 @@ namespace SelsaRen.Tests
         /// Feeds the operations through ExportVisitorWorker, in the order the visitor asks for, and
         /// returns the text of the file.
         /// </summary>
-        private string Export(LogExportVisitor visitor, string file, IEnumerable<ILogOperation> operations = null)
+        private string Export(LogExportVisitor visitor, string file, IEnumerable<ILogOperation> operations = null, string database = "Shop")
         {
             operations = operations ?? Operations();
             visitor.ServerName = Instance.Server;
-            visitor.DatabaseName = "Shop";
+            visitor.DatabaseName = database;
             visitor.Open();
             visitor.OutputHeader();
             using (var worker = new ExportVisitorWorker(visitor))
@@ -138,6 +138,9 @@ namespace SelsaRen.Tests
             Assert.Contains("CREATE TABLE SelsaRen_BEFORE_AFTER_DETAIL (", sql);
             Assert.Contains(", 1, 1, 0, N'Customer', N'Ann', N'Ann O''Neil');", sql);
             Assert.DoesNotContain("ALTER TABLE", sql);
+            Func<string, string> id = text => text.Split(new[] { "_BEFORE_AFTER_DATABASE VALUES(" }, StringSplitOptions.None)[1].Split(',')[0];
+            string other = Export(new BeforeAfterSqlExportVisitor(FilePath("ba2.sql"), false, "SelsaRen Log"), "ba2.sql", null, "Sales");
+            Assert.NotEqual(id(sql), id(other));
         }
 
         [Fact]

@@ -88,11 +88,11 @@ namespace SelsaRen.Tests
         [Fact]
         public void DroppedTablesWithAndWithoutLogData()
         {
-            const string create = "IF EXISTS(SELECT * FROM sysobjects WHERE id = OBJECT_ID(N'[dbo].[Old]') AND OBJECTPROPERTY(id, N'IsTable') = 1)\r\n\tPRINT 'Table [dbo].[Old] already exists.'\r\nELSE\r\n\tCREATE TABLE [dbo].[Old] /* ID = 3 */\r\n\t(\r\n\t\t[Code] char(3) COLLATE SQL_Latin1_General_CP1_CI_AS NOT NULL\r\n\t)";
+            const string create = "IF EXISTS(SELECT * FROM sysobjects WHERE id = OBJECT_ID(N'[dbo].[Old]') AND OBJECTPROPERTY(id, N'IsTable') = 1)\r\n\tPRINT 'Table [dbo].[Old] already exists.'\r\nELSE\r\n\tCREATE TABLE [dbo].[Old] /* ID = 3 */\r\n\t(\r\n\t\t[Code] char(3) COLLATE SQL_Latin1_General_CP1_CI_AS NOT NULL,\r\n\t\t[At] datetime NOT NULL\r\n\t)";
             Func<string, ReadOnlyCollection<SourceProperties>> log = folder => List(new SourceProperties(SourceType.OnlineTransactionLog, File(folder, "*.ldf")));
             string inRange = Script((wizard, visitor, folder) => wizard.RecoverDroppedObjectsAndDataWithLogData(log(folder), December1, December4Noon, visitor, true, true));
             Assert.Contains(create, inRange);
-            Assert.Contains("INSERT INTO [dbo].[Old] ([Code]) VALUES ('abc')", inRange);
+            Assert.Contains("INSERT INTO [dbo].[Old] ([Code], [At]) VALUES ('abc', '2026-11-30T08:30:15.250')", inRange);
 
             string outOfRange = Script((wizard, visitor, folder) => wizard.RecoverDroppedObjectsAndDataWithLogData(log(folder), December4Noon, DateTime.MaxValue, visitor, true, true));
             Assert.DoesNotContain("[dbo].[Old]", outOfRange);

@@ -38,6 +38,7 @@ namespace SelsaRen.Engine.Exports
         /// </summary>
         public override void Open(bool append)
         {
+            m_databaseStringHash = (ServerName + DatabaseName).GetHashCode();
             m_formatter = new BeforeAfterSqlExportVisitor.SqlFormatter();
             m_databaseStreamWriter = new DatabaseStreamWriter(m_database, m_errorStream);
             SetTextWriterAndFormatter(new StreamWriter(m_databaseStreamWriter, Encoding.Unicode), m_formatter);

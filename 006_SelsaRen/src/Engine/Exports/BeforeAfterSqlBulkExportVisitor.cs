@@ -93,10 +93,6 @@ END";
             // they must be readable by the SQL Server that runs the script.
             m_detailsFileName = Path.Combine(dirPath, baseName + "Details.dat");
             m_operationFileName = Path.Combine(dirPath, baseName + "Operations.dat");
-
-            // This value is written as the database key of the database row and of every operation
-            // and detail line, so all of them must use this same value.
-            m_databaseStringHash = (ServerName + DatabaseName).GetHashCode();
         }
 
         #endregion Public Constructors
@@ -125,6 +121,9 @@ END";
 
         public override void Open(bool append)
         {
+            // This value is written as the database key of the database row and of every operation
+            // and detail line, so all of them must use this same value, taken once the names are set.
+            m_databaseStringHash = (ServerName + DatabaseName).GetHashCode();
             m_formatter = new BulkFormatter();
 
             // All three files share the append flag, so appending extends the script and both data

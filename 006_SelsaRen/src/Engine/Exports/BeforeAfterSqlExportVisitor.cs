@@ -68,7 +68,7 @@ END";
         /// This is the hash of server name plus database name. It keys the database row and every
         /// operation and detail row.
         /// </summary>
-        private int m_databaseStringHash;
+        protected int m_databaseStringHash;
 
         #endregion Private Fields
 
@@ -84,8 +84,7 @@ END";
         /// Initializes a new instance of the BeforeAfterSqlExportVisitor visitor.
         /// </summary>
         public BeforeAfterSqlExportVisitor(string fileName, bool isServerUnderEvaluation, string productName)
-            : base(fileName, isServerUnderEvaluation, productName, null) =>
-                m_databaseStringHash = (ServerName + DatabaseName).GetHashCode();
+            : base(fileName, isServerUnderEvaluation, productName, null) { }
 
         #endregion Public Constructors
 
@@ -97,6 +96,7 @@ END";
         /// <param name="append">True to append to the end of pre-existing file, false to overwrite</param>
         public override void Open(bool append)
         {
+            m_databaseStringHash = (ServerName + DatabaseName).GetHashCode();
             m_formatter = new SqlFormatter();
             // The formatter must exist before any header or operation is written, since every
             // value goes through it.
