@@ -228,7 +228,8 @@ namespace SelsaRen.Tests
                 Gui.Call(sources, "FinishProgress");
                 Assert.Contains(Next(), t => t.Contains("Select at least one full database backup set."));
 
-                backup.BackupSetPositions.Add(1);
+                // The full set ticked alone leaves its file's node indeterminate.
+                backup.BackupSetPositions[0] = 1;
                 Gui.Call(sources, "InitDataSources");
                 Gui.Call(sources, "AddSource", new SelectedItem<SourceProperties>(true, backup));
                 Gui.Call(sources, "FinishProgress");

@@ -1019,7 +1019,7 @@ namespace SelsaRen.Recover.Controls
 			{
 				foreach (DataSourceWrapper serverSide in serverWrapper.Children)
 				{
-					if (NodeSelected(serverSide) && serverSide.Type == SourceType.BackupFile && serverSide.HasChildren)
+					if (serverSide.Type == SourceType.BackupFile && serverSide.HasChildren)
 					{
 						foreach (DataSourceWrapper ssbwrapper in serverSide.Children)
 						{

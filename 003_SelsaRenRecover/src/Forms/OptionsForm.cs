@@ -11,7 +11,7 @@ namespace SelsaRen.Recover.Forms
     public class OptionsForm : Form
     {
         private readonly RecoverOptionsViewModel m_viewModel = new RecoverOptionsViewModel();
-        private readonly TableLayoutPanel m_layout = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, AutoSize = true };
+        private readonly TableLayoutPanel m_layout = new TableLayoutPanel { Dock = DockStyle.Top, ColumnCount = 2, AutoSize = true };
 
         public OptionsForm()
         {
