@@ -113,21 +113,15 @@ namespace SelsaRen.Recover.Exports
             : this(server, database, blobOutput ? null : fileName, isServerUnderEvaluation, version)
         {
             // The first constructor gets a null file name when blobOutput is set, so no script
-            // file is produced and only blob files are written. Any failure resolving or creating
-            // the folder is swallowed, leaving m_tempBlobFolder as it was and blob files relative
-            // to the working directory.
+            // file is produced and only blob files are written. A failure resolving or creating
+            // the folder goes to the caller.
             if (blobOutput)
             {
-                try
-                {
-                    DirectoryInfo fi = new DirectoryInfo(fileName);
-                    m_tempBlobFolder = fi.FullName;
+                DirectoryInfo fi = new DirectoryInfo(fileName);
+                m_tempBlobFolder = fi.FullName;
 
-                    if (!Directory.Exists(m_tempBlobFolder))
-                        Directory.CreateDirectory(m_tempBlobFolder);
-                }
-                catch
-                { }
+                if (!Directory.Exists(m_tempBlobFolder))
+                    Directory.CreateDirectory(m_tempBlobFolder);
             }
         }
 

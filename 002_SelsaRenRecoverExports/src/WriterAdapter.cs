@@ -231,8 +231,13 @@ namespace SelsaRen.Recover.Exports
                     totalCharsDecoded = OutputTextBlobData(bytesRead, outputSizeIsUnlimited, totalCharsDecoded, outputSizeLimitInChars, bufferForDecoding, decoder);
 
                 // If the output is limited and the limit is reached we shouldn't read any more data from the blob.
+                // A read started above is ended first, so the stream is not closed under it.
                 if (!outputSizeIsUnlimited && totalCharsDecoded >= outputSizeLimitInChars)
+                {
+                    if ((Int64)streamPosition < streamLength)
+                        blobStream.EndRead(readResult);
                     break; // limit of characters reached.
+                }
             }
             while ((Int64)streamPosition < streamLength);
 
@@ -265,6 +270,8 @@ namespace SelsaRen.Recover.Exports
             {
                 // If there are less bytes to read then we should read only that many bytes so that the output does not exceed the limit.
                 bytesToDecode = (int)((outputSizeLimitInChars - totalCharsDecoded) / BINARY_DATA_TO_HEX_CHARS_FACTOR);
+                // A char left over by an odd limit holds no byte, so the limit counts as reached.
+                totalCharsDecoded = outputSizeLimitInChars - (ulong)(BINARY_DATA_TO_HEX_CHARS_FACTOR * bytesToDecode);
             }
 
             totalCharsDecoded += (ulong)(BINARY_DATA_TO_HEX_CHARS_FACTOR * bytesToDecode);
@@ -310,9 +317,8 @@ namespace SelsaRen.Recover.Exports
         }
 
         /// <summary>
-        /// The XML is written node by node through the reader. If a read yields an empty part, the
-        /// whole value is written once more as plain text. Any exception is logged and swallowed,
-        /// so the prefix and suffix around the value are still written.
+        /// The XML is written node by node through the reader. Any exception is logged and
+        /// swallowed, so the prefix and suffix around the value are still written.
         /// </summary>
         private void WriteXmlBlob(Field xmlBlob)
         {
@@ -323,27 +329,26 @@ namespace SelsaRen.Recover.Exports
                 {
                     SqlXml sqlXml = new SqlXml(stream);
                     XmlReader unlimitedReader = sqlXml.CreateReader(); // unlimited
-                    bool xmlWorks = true;
-                    while (unlimitedReader.Read())
+                    // ReadOuterXml moves the reader past the element it returns, so the next node
+                    // is read only after any other node, whose text is written escaped.
+                    unlimitedReader.Read();
+                    while (!unlimitedReader.EOF)
                     {
-                        // ReadOuterXml moves the reader past the node it returns, so the next Read
-                        // continues after that node.
-                        string part = unlimitedReader.ReadOuterXml();
+                        string part;
+                        if (unlimitedReader.NodeType == XmlNodeType.Element)
+                        {
+                            part = unlimitedReader.ReadOuterXml();
+                        }
+                        else
+                        {
+                            part = System.Security.SecurityElement.Escape(unlimitedReader.Value);
+                            unlimitedReader.Read();
+                        }
+
                         if (!string.IsNullOrEmpty(part))
                         {
                             WriteBlobPart(part);
                         }
-                        else
-                        {
-                            xmlWorks = false;
-                            break;
-                        }
-                    }
-
-                    if (!xmlWorks)
-                    {
-                        // Parts already written in the loop stay in the output ahead of this text.
-                        WriteBlobPart(sqlXml.Value);
                     }
                 }
             }

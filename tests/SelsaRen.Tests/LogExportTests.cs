@@ -71,7 +71,7 @@ namespace SelsaRen.Tests
                 worker.WaitUntilFinished();
                 visitor.OutputFooter();
             }
-            return Text(file);
+            return file == null ? null : Text(file);
         }
 
         private string Text(string file)
@@ -225,6 +225,44 @@ namespace SelsaRen.Tests
             Assert.Contains("ROW COULD NOT BE RECONSTRUCTED", redo);
             Assert.Contains("RECORD CHANGE HISTORY COULD NOT BE RECONSTRUCTED", redo);
             Assert.Contains("UNDO/REDO CANNOT BE GENERATED FOR OPERATIONS ON NONEXISTENT TABLES", redo);
+
+            string beforeAfter = Export(new BeforeAfterSqlExportVisitor(FilePath("bad2.sql"), false, "SelsaRen Log"), "bad2.sql", new[] { operations[1], operations[0] });
+            Assert.Contains("RECONSTRUCTED FOR 0000002a:00000002:0001'" + Environment.NewLine + "GO", beforeAfter);
+            Export(new BulkExportVisitor(FilePath("bulk.sql"), false, "SelsaRen Log", null), "bulk.sql", Operations().Take(1).Concat(new[] { In(new UpdateRowOperation(Row(1, "Ann", null, true, new byte[0]), null), 1, 5, m_orders) }));
+            Assert.Contains("0000002a:00000005:0001\t1\tId\t", Text("bulkDetails.dat"));
+        }
+
+        [Fact]
+        public void AnAbortedExportTakesTheRestWithoutVisitingIt()
+        {
+            var visitor = new SqlExportVisitor(FilePath("abort.sql"), false, "SelsaRen Log", null);
+            visitor.Open();
+            using (var worker = new ExportVisitorWorker(visitor))
+            {
+                worker.Abort();
+                var producer = System.Threading.Tasks.Task.Run(() =>
+                {
+                    foreach (ILogOperation operation in Enumerable.Repeat(Operations()[0], 2500))
+                        worker.EnqueueOperation(operation);
+                    worker.EnqueueEnd();
+                    worker.WaitUntilFinished();
+                });
+                Assert.True(producer.Wait(TimeSpan.FromSeconds(30)));
+            }
+        }
+
+        [Fact]
+        public void LargeValuesWrittenToMemoryEndWithTheContinuationMarker()
+        {
+            string data = FilePath("files.mdf");
+            File.WriteAllText(data, "table\t6\tdbo\tFiles\ncolumn\t6\tId\tint\tpk\ncolumn\t6\tBody\tvarbinary(max)\tnull\n");
+            ITable files = SelsaRen.Log.Engine.CreateOfflineDatabase(new[] { new SourceProperties(SourceType.DetachedDataFile, data) }.ToList().AsReadOnly()).Tables.Single();
+            var row = new Row(files, new[] { new Field((Column)files.Columns[0], 1), new Field((Column)files.Columns[1], Enumerable.Repeat((byte)0xAB, 5000000).ToArray()) });
+            var memory = new MemoryStream();
+            Export(new RedoSqlExportVisitor(memory, false, "SelsaRen Log"), null, new[] { In(new InsertRowOperation(row), 1, 1, files) });
+            string redo = Encoding.Unicode.GetString(memory.ToArray());
+            int end = redo.LastIndexOf("ABAB", StringComparison.OrdinalIgnoreCase) + 4;
+            Assert.Equal("...", redo.Substring(end, 3));
         }
 
         [Fact]

@@ -122,6 +122,7 @@ namespace SelsaRen.Tests
                 Assert.Equal(1u, visitor.RowsRecovered);
                 Assert.Equal(deleted ? "DEF" : "ABC", System.IO.File.ReadAllText(Path.Combine(blobs, "Blob_Orders_0.blob")));
             }
+            Assert.Throws<ArgumentException>(() => new RecoverVisitor(Instance.Server, name, "", false, true, SqlServerVersion.Sql2016));
         }
 
         [Fact]
@@ -161,6 +162,17 @@ namespace SelsaRen.Tests
             Assert.Contains("PRINT 'WARNING: SelsaRen Recover is under evaluation on this server and only every 10th row has been recovered.'", script);
             Assert.Equal(new[] { "N'C1'", "N'C11'", "N'C21'" }, script.Split('\n').Where(l => l.StartsWith("INSERT")).Select(l => l.Split(',')[4].Trim()));
             Assert.Contains("--\tRECOVERED 3 ROWS.", script);
+        }
+
+        [Fact]
+        public void RowsOfAnUnknownTableBecomeAnErrorComment()
+        {
+            string script = Script((wizard, visitor, folder) =>
+            {
+                ITable orders = SelsaRen.Log.Engine.CreateOfflineDatabase(List(new SourceProperties(SourceType.DetachedDataFile, File(folder, "*.mdf")))).Tables.First();
+                ((IRowVisitor)visitor).Visit(new Row(null, new[] { new Field((Column)orders.Columns[0], 4) }));
+            });
+            Assert.Contains("--\tCOULD NOT RETRIEVE TABLE INFORMATION: ON UNKNOWN", script);
         }
 
         [Fact]

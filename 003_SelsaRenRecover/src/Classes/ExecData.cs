@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 
 namespace SelsaRen.Recover.Classes
 {
@@ -88,8 +89,8 @@ namespace SelsaRen.Recover.Classes
         }
 
         /// <summary>
-        /// Wraps the value in double quotes and escapes inner quotes as \"; null becomes an empty
-        /// quoted argument.
+        /// Wraps the value in double quotes and escapes inner quotes as \", doubling the
+        /// backslashes before them and at the end; null becomes an empty quoted argument.
         /// </summary>
         private static string QuoteArgument(string value)
         {
@@ -98,7 +99,7 @@ namespace SelsaRen.Recover.Classes
                 return "\"\"";
             }
 
-            return "\"" + value.Replace("\"", "\\\"") + "\"";
+            return "\"" + Regex.Replace(value, @"(\\*)(""|$)", m => m.Groups[1].Value + m.Groups[1].Value + (m.Groups[2].Length > 0 ? "\\\"" : "")) + "\"";
         }
     }
 }

@@ -231,6 +231,7 @@ namespace SelsaRen.Recover.Controls
         private int m_cancel;
         private int m_checkSourcePendingWorkItems;
         private bool m_checkingFinished;
+        private int m_checkGeneration;
 
 		// Designer
 		private System.ComponentModel.IContainer components;
@@ -489,8 +490,10 @@ namespace SelsaRen.Recover.Controls
 			tlMain.DataSource = null;
 			// Build new DataSource
 			m_dataSource = new TreeDatasource();
-			// Reset here because a previous run may have been abandoned with items still counted.
+			// Reset here because a previous run may have been abandoned with items still counted;
+			// its items see an older generation and leave this tree and its count alone.
 			m_checkSourcePendingWorkItems = 0;
+			int generation = ++m_checkGeneration;
 
 			// Backup recovery starts with an empty tree and relies on files the user adds.
 			if (Model.Project.RecoveryType != RecoverType.DataFromBackup)
@@ -503,7 +506,7 @@ namespace SelsaRen.Recover.Controls
 					// The pending count is raised before queueing so a fast work item cannot drop
 					// it to zero while others are still being queued.
 					Interlocked.Increment(ref m_checkSourcePendingWorkItems);
-					ThreadPool.QueueUserWorkItem(CheckSource, item);
+					ThreadPool.QueueUserWorkItem(state => CheckSource(state, generation), item);
 				}
 			}
 
@@ -578,11 +581,12 @@ namespace SelsaRen.Recover.Controls
 		/// Check one source
 		/// </summary>
 		/// <param name="state">source to check</param>
-		private void CheckSource(object state)
+		/// <param name="generation">generation of the tree the source was queued for</param>
+		private void CheckSource(object state, int generation)
 		{
 			try
 			{
-				if (m_cancel >= 1)
+				if (m_cancel >= 1 || generation != m_checkGeneration)
 					return;
 
 				// Get source
@@ -592,7 +596,7 @@ namespace SelsaRen.Recover.Controls
 				if (!CheckSourceForError(source))
 					return;
 
-				if (m_cancel >= 1)
+				if (m_cancel >= 1 || generation != m_checkGeneration)
 					return;
 
 				AddSource(item);
@@ -601,19 +605,22 @@ namespace SelsaRen.Recover.Controls
 			{
 				// Runs even when a check fails or is cancelled, so the pending count always
 				// reaches zero and the progress panel is closed.
-				Interlocked.Increment(ref m_progressCount);
-				Interlocked.Decrement(ref m_checkSourcePendingWorkItems);
+				if (generation == m_checkGeneration)
+				{
+					Interlocked.Increment(ref m_progressCount);
+					Interlocked.Decrement(ref m_checkSourcePendingWorkItems);
 
-				// Only the work item that brings the pending count to zero finishes the progress;
-				// the others report progress at most about every 20 ms (200000 ticks of 100 ns).
-				if (m_checkSourcePendingWorkItems == 0)
-				{
-					FinishProgress();
-				}
-				else if (DateTime.Now.Ticks - m_progressTicks >= 200000 /* 20ms */)
-				{
-					m_progressTicks = DateTime.Now.Ticks;
-					UpdateProgress(m_progressCount);
+					// Only the work item that brings the pending count to zero finishes the progress;
+					// the others report progress at most about every 20 ms (200000 ticks of 100 ns).
+					if (m_checkSourcePendingWorkItems == 0)
+					{
+						FinishProgress();
+					}
+					else if (DateTime.Now.Ticks - m_progressTicks >= 200000 /* 20ms */)
+					{
+						m_progressTicks = DateTime.Now.Ticks;
+						UpdateProgress(m_progressCount);
+					}
 				}
 			}
 		}
@@ -697,8 +704,8 @@ namespace SelsaRen.Recover.Controls
 				IBackupSource backupSource = Log.Engine.CreateBackupSource(source.FileName);
 				if (backupSource.Empty)
 				{
-					// There are no backup sets
-					SelsaRen.Common.UI.Forms.MetroMessage.Warning(this, string.Format(GuiStrings.NoBackupsSets, source.FileName), MessageBoxButtons.OK);
+					// There are no backup sets; a work item shows this on the UI thread
+					Invoke(new Action(() => SelsaRen.Common.UI.Forms.MetroMessage.Warning(this, string.Format(GuiStrings.NoBackupsSets, source.FileName), MessageBoxButtons.OK)));
 					return;
 				}
 
@@ -796,6 +803,7 @@ namespace SelsaRen.Recover.Controls
             pgProgress.ShowProgressInTaskBar = true;
 
             btnCancel.Enabled = true;
+            m_checkingFinished = false;
             m_cancel = 0;
             m_progressCount = 0;
         }
@@ -837,7 +845,7 @@ namespace SelsaRen.Recover.Controls
 
 			RefreshDataSource();
 
-			// After this, Cancel does nothing.
+			// After this, Cancel does nothing until the next check starts.
 			m_checkingFinished = true;
 			UpdateWarning();
 		}

@@ -193,19 +193,19 @@ namespace SelsaRen.Recover.Controls
                 DataColumn columnName = tableDatabaseNames.Columns["name"];
                 foreach (DataRow rowDatabaseNames in tableDatabaseNames.Rows)
                 {
-                    // The comparison is ordinal and case-sensitive, so "Recovery" and "recovery"
-                    // count as different names here.
-                    if (string.Compare(rowDatabaseNames[columnName].ToString(), txtDatabase.Text, StringComparison.Ordinal) == 0)
+                    // Like the server, the comparison ignores case, so "Recovery" and "recovery"
+                    // count as the same name here.
+                    if (string.Compare(rowDatabaseNames[columnName].ToString(), txtDatabase.Text, StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         MetroMessage.Warning(this, GuiStrings.DatabaseNameErrorValidationMessage, MessageBoxButtons.OK);
                         return false;
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // Any failure while querying the server blocks the step without showing a message
-                // of its own.
+                // Any failure while querying the server blocks the step and shows its message.
+                MetroMessage.Exception(this, ex);
                 return false;
             }
             return true;

@@ -183,10 +183,10 @@ namespace SelsaRen.Recover.Controls
         private void SetUdTimeSpan(SpinEdit control, int value)
         {
             //Check value boundaries
-            if (value < 1 || value > 10000)
+            if (value < control.Properties.MinValue || value > control.Properties.MaxValue)
             {
-                // Any value outside 1..10000 shows 24 instead, including 0 from a project where
-                // the hours were never set.
+                // Any value outside the control's range shows 24 instead, including 0 from a
+                // project where the hours were never set.
                 value = 24;
             }
 

@@ -311,7 +311,7 @@ namespace SelsaRen.Recover.Forms
 
         private void btnGetUpdates_ItemClick(object sender, ItemClickEventArgs e)
         {
-            AutoUpdater.CheckForUpdates(this.ParentForm);
+            AutoUpdater.CheckForUpdates(this);
         }
 
         private void btnHelp_ItemClick(object sender, ItemClickEventArgs e)
@@ -425,14 +425,20 @@ namespace SelsaRen.Recover.Forms
                     return;
             }
 
+            RecoverType previousType = m_currentRecoverType;
             UpdateSelectedButton(type);
 
             // Create a blank model
             RecoverProject newProject = new RecoverProject(type);
             // Only backup recovery goes through the evaluation check. A false result stops before
-            // the wizard is made visible or reinitialized.
+            // the wizard is made visible or reinitialized, so a wizard already started stays and
+            // its button is selected again.
             if (type == RecoverType.DataFromBackup && !RecoverCommon.ShowEvaluation(this, newProject))
+            {
+                if (wizardControl.Model != null)
+                    UpdateSelectedButton(previousType);
                 return;
+            }
 
             //make sure everything works if previos wizard was closed
             wizardControl.Visible = true;

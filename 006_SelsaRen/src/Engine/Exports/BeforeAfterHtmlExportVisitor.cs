@@ -148,16 +148,15 @@ namespace SelsaRen.Engine.Exports
                 File.WriteAllText(xsltFilePath, xslFileText, System.Text.Encoding.Unicode);
                 xslt.Load(xsltFilePath);
 
-                var fileWriter = StreamWriterCreator.Create(m_htmlFileName, false, System.Text.Encoding.Unicode);
-
-                var writer = XmlWriter.Create(fileWriter);
-                fixedFileName = FixXmlFile(FileName);
-
-                xslt.Transform(fixedFileName, writer);
                 // The XmlWriter is closed before the stream writer beneath it, so its buffered
-                // output reaches the file first.
-                writer.Close();
-                fileWriter.Close();
+                // output reaches the file first; both are closed when the transform fails too.
+                using (var fileWriter = StreamWriterCreator.Create(m_htmlFileName, false, System.Text.Encoding.Unicode))
+                using (var writer = XmlWriter.Create(fileWriter))
+                {
+                    fixedFileName = FixXmlFile(FileName);
+
+                    xslt.Transform(fixedFileName, writer);
+                }
             }
             catch (Exception ex)
             {

@@ -162,10 +162,9 @@ END";
 
             if (!rowReconstructed)
             {
-                // This returns without OutputOperationFooter, so no GO follows this operation and
-                // its statements share a batch with the next operation's.
+                // The GO still ends this operation's batch.
                 WriteLineFormatRaw(RECORD_HISTORY_NOT_RECONSTRUCTED_FORMAT, operation.Lsn);
-
+                OutputOperationFooter();
                 return;
             }
 

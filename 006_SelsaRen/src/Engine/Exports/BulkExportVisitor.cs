@@ -186,6 +186,7 @@ namespace SelsaRen.Engine.Exports
 			if (operation.RowAfter == null || operation.RowBefore == null || !operation.RowBefore.IsValid || !operation.RowAfter.IsValid)
 			{
 				OutputOperationHeader(operation, null, operation.ClusteredKey, false, false, 1);
+				m_lineNumber = LINE_NO_START;
 
 				if (operation.ClusteredKey != null && operation.ClusteredKey.IsValid)
 				{

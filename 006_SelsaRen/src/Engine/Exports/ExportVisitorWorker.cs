@@ -38,7 +38,8 @@ namespace SelsaRen.Engine.Exports
         public void Dispose()
         {
             // Disposes the visitor, which also closes its output; this does not wait for queued
-            // operations.
+            // operations. The end mark lets a consumer that stopped early stop taking operations.
+            m_operations.EnqueueEnd();
             if (m_visitor != null)
                 m_visitor.Dispose();
         }
@@ -93,10 +94,14 @@ namespace SelsaRen.Engine.Exports
         {
             do
             {
-                // Stops at the first visit failure; the remaining queued operations are not
-                // visited.
+                // Stops at the first visit failure; the remaining queued operations are taken
+                // without being visited, so a producer waiting on the full buffer goes on.
                 if (m_abort || m_visitException != null)
+                {
+                    while (!m_operations.EndIsDequeued)
+                        m_operations.Dequeue();
                     return;
+                }
 
                 ILogOperation operation = m_operations.Dequeue();
 

@@ -90,13 +90,12 @@ namespace SelsaRen.Engine.Exports
                 xslContent = xslContent.Replace("APPLICATION_NAME", m_productName);
                 File.WriteAllText(tempXlsFilePath, xslContent, Encoding.Unicode);
                 xslCompiler.Load(tempXlsFilePath);
-                StreamWriter sw = StreamWriterCreator.Create(m_htmlFileName, false, Encoding.Unicode);
-                XmlWriter htmlWriter = XmlWriter.Create(sw);
-                tmpedFile = FixXmlFile(FileName);
-                xslCompiler.Transform(tmpedFile, htmlWriter);
-                htmlWriter.Close();
-                sw.Close();
-
+                using (StreamWriter sw = StreamWriterCreator.Create(m_htmlFileName, false, Encoding.Unicode))
+                using (XmlWriter htmlWriter = XmlWriter.Create(sw))
+                {
+                    tmpedFile = FixXmlFile(FileName);
+                    xslCompiler.Transform(tmpedFile, htmlWriter);
+                }
             }
             catch (Exception ex)
             {

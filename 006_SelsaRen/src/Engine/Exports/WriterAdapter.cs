@@ -231,9 +231,13 @@ namespace SelsaRen.Engine.Exports
                 }
 
                 // Stops reading further blocks once the limit is reached. The rest of the stream
-                // is not read.
+                // is not read, and a read started above is ended before the stream is closed.
                 if (!outputSizeIsUnlimited && totalCharsDecoded >= outputSizeLimitInChars)
                 {
+                    if (totalUcharsRead < streamLength)
+                    {
+                        blobStream.EndRead(asyncReadingRequest);
+                    }
                     break;
                 }
             }
@@ -271,7 +275,9 @@ namespace SelsaRen.Engine.Exports
             if (!outputSizeIsUnlimited && (totalCharsDecoded + 2 * (uint)bytesRead > outputSizeLimitInChars))
             {
                 //set this to how many chars are to be written so that total does not exceed max
-                charsDecoded = (int)((outputSizeLimitInChars - totalCharsDecoded) / 2); //if max is odd number, chars will be decoded and last one ignored
+                charsDecoded = (int)((outputSizeLimitInChars - totalCharsDecoded) / 2);
+                // A char left over by an odd limit holds no byte, so the limit counts as reached.
+                totalCharsDecoded = outputSizeLimitInChars - (ulong)(2 * charsDecoded);
             }
 
             totalCharsDecoded += (ulong)(2 * charsDecoded); //if '0x' prefix, decoded is twice the bytes of its content
@@ -322,7 +328,7 @@ namespace SelsaRen.Engine.Exports
         /// Value of XML blob has been retrieved and needs to be output.
         /// It is treated differently since decoding, codepages and character sets cause errors when read
         /// standard way.
-        /// XML is read node by node; if a node cannot be read, the whole XML value is output instead.
+        /// XML is read node by node.
         /// </summary>
         /// <param name="xmlBlob">Blob that contains XML value.</param>
         private void WriteXmlBlob(Field xmlBlob)

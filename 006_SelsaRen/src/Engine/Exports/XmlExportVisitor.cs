@@ -224,7 +224,7 @@ namespace SelsaRen.Engine.Exports
 					m_writer.Flush();
 				}
 			}
-			catch
+			catch (NullReferenceException)
 			{
 				// NOTE: hack to overcome a null reference exception if the file
 				//       with log data is inaccessible.

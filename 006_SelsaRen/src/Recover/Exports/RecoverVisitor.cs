@@ -232,26 +232,18 @@ namespace SelsaRen.Recover.Exports
         #region Constructors
         /// <summary>
         /// With blobOutput, fileName is a folder for blob files and the script itself goes to
-        /// Stream.Null. Errors while resolving or creating the folder are swallowed. If resolving
-        /// fails, m_tempBlobFolder stays empty and Path.Combine puts the files in the working
-        /// directory.
+        /// Stream.Null. Errors while resolving or creating the folder go to the caller.
         /// </summary>
         public RecoverVisitor(string server, string database, string fileName, bool isServerUnderEvaluation, bool blobOutput, SqlServerVersion version)
             : this(server, database, blobOutput ? null : fileName, isServerUnderEvaluation, version)
         {
             if (blobOutput)
             {
-                try
+                DirectoryInfo tempBlobFolderInfo = new DirectoryInfo(fileName);
+                m_tempBlobFolder = tempBlobFolderInfo.FullName;
+                if (!Directory.Exists(m_tempBlobFolder))
                 {
-                    DirectoryInfo tempBlobFolderInfo = new DirectoryInfo(fileName);
-                    m_tempBlobFolder = tempBlobFolderInfo.FullName;
-                    if (!Directory.Exists(m_tempBlobFolder))
-                    {
-                        Directory.CreateDirectory(m_tempBlobFolder);
-                    }
-                }
-                catch
-                {
+                    Directory.CreateDirectory(m_tempBlobFolder);
                 }
             }
         }
@@ -500,7 +492,7 @@ namespace SelsaRen.Recover.Exports
         /// </summary>
         private static bool RowIsValid(IRow row)
         {
-            if (row.IsValid == false || row.Count == 0 || row.Count > row.Table.Columns.Count)
+            if (row.IsValid == false || row.Count == 0 || (row.Table != null && row.Count > row.Table.Columns.Count))
                 return false;
             return true;
         }
