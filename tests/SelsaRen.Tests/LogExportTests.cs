@@ -240,14 +240,15 @@ namespace SelsaRen.Tests
             using (var worker = new ExportVisitorWorker(visitor))
             {
                 worker.Abort();
-                var producer = System.Threading.Tasks.Task.Run(() =>
+                var producer = new System.Threading.Thread(() =>
                 {
                     foreach (ILogOperation operation in Enumerable.Repeat(Operations()[0], 2500))
                         worker.EnqueueOperation(operation);
                     worker.EnqueueEnd();
                     worker.WaitUntilFinished();
-                });
-                Assert.True(producer.Wait(TimeSpan.FromSeconds(30)));
+                }) { IsBackground = true };
+                producer.Start();
+                Assert.True(producer.Join(TimeSpan.FromSeconds(30)));
             }
         }
 
