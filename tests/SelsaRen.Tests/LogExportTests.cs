@@ -18,9 +18,17 @@ namespace SelsaRen.Tests
 
         public LogExportTests()
         {
-            string data = Path.Combine(m_folder, "orders.mdf");
-            File.WriteAllText(data, Instance.Orders);
-            m_orders = SelsaRen.Log.Engine.CreateOfflineDatabase(new[] { new SourceProperties(SourceType.DetachedDataFile, data) }.ToList().AsReadOnly()).Tables.Single();
+            m_orders = Table("orders.mdf", Instance.Orders);
+        }
+
+        /// <summary>
+        /// The one table of a detached data file with these records.
+        /// </summary>
+        private ITable Table(string file, string records)
+        {
+            string data = Path.Combine(m_folder, file);
+            File.WriteAllText(data, records);
+            return SelsaRen.Log.Engine.CreateOfflineDatabase(new[] { new SourceProperties(SourceType.DetachedDataFile, data) }.ToList().AsReadOnly()).Tables.Single();
         }
 
         private Row Row(params object[] values)
@@ -255,9 +263,7 @@ namespace SelsaRen.Tests
         [Fact]
         public void LargeValuesWrittenToMemoryEndWithTheContinuationMarker()
         {
-            string data = FilePath("files.mdf");
-            File.WriteAllText(data, "table\t6\tdbo\tFiles\ncolumn\t6\tId\tint\tpk\ncolumn\t6\tBody\tvarbinary(max)\tnull\n");
-            ITable files = SelsaRen.Log.Engine.CreateOfflineDatabase(new[] { new SourceProperties(SourceType.DetachedDataFile, data) }.ToList().AsReadOnly()).Tables.Single();
+            ITable files = Table("files.mdf", "table\t6\tdbo\tFiles\ncolumn\t6\tId\tint\tpk\ncolumn\t6\tBody\tvarbinary(max)\tnull\n");
             var row = new Row(files, new[] { new Field((Column)files.Columns[0], 1), new Field((Column)files.Columns[1], Enumerable.Repeat((byte)0xAB, 5000000).ToArray()) });
             var memory = new MemoryStream();
             Export(new RedoSqlExportVisitor(memory, false, "SelsaRen Log"), null, new[] { In(new InsertRowOperation(row), 1, 1, files) });
@@ -269,9 +275,7 @@ namespace SelsaRen.Tests
         [Fact]
         public void XmlValuesKeepEveryNode()
         {
-            string data = FilePath("docs.mdf");
-            File.WriteAllText(data, "table\t5\tdbo\tDocs\ncolumn\t5\tId\tint\tpk\ncolumn\t5\tBody\txml\tnull\n");
-            ITable docs = SelsaRen.Log.Engine.CreateOfflineDatabase(new[] { new SourceProperties(SourceType.DetachedDataFile, data) }.ToList().AsReadOnly()).Tables.Single();
+            ITable docs = Table("docs.mdf", "table\t5\tdbo\tDocs\ncolumn\t5\tId\tint\tpk\ncolumn\t5\tBody\txml\tnull\n");
             var row = new Row(docs, new[] { new Field((Column)docs.Columns[0], 1), new Field((Column)docs.Columns[1], "<a/>text &amp; more<b>B</b><c/>") });
             string redo = Export(new RedoSqlExportVisitor(FilePath("xml.sql"), false, "SelsaRen Log"), "xml.sql", new[] { In(new InsertRowOperation(row), 1, 1, docs) });
             Assert.Contains("VALUES (1, (N'<a />text &amp; more<b>B</b><c />'))", redo);
