@@ -1,5 +1,5 @@
 // Stand-in for DevExpress (commercial, not available), written only from this repository's callers
-// (003_SelsaRenRecover). Plain System.Windows.Forms underneath.
+// (SelsaRen.Recover). Plain System.Windows.Forms underneath.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

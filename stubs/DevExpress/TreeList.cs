@@ -1,5 +1,5 @@
 // Stand-in for DevExpress (commercial, not available), written only from this repository's callers
-// (003_SelsaRenRecover, Controls/DatasourceSelection.cs). Plain System.Windows.Forms underneath.
+// (SelsaRen.Recover, Controls/DatasourceSelection.cs). Plain System.Windows.Forms underneath.
 using System;
 using System.Collections;
 using System.Collections.Generic;
