@@ -66,19 +66,19 @@ namespace SelsaRen.Log
 			if (args.Name.Split(',')[0] == CORE_ASSEMBLY_NAME)
 			{
 				// Try to load the .dll from current directory
-				var core_assemblyPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), CORE_ASSEMBLY_NAME);
+				var coreAssemblyPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), CORE_ASSEMBLY_NAME);
 				if (Is64BitProcess)
 				{
-					core_assemblyPath += DLL_X64_SUFFIX;
+					coreAssemblyPath += DLL_X64_SUFFIX;
 				}
 				else
 				{
-					core_assemblyPath += DLL_X86_SUFFIX;
+					coreAssemblyPath += DLL_X86_SUFFIX;
 				}
 
 				// LoadFrom throws if the file for the current bitness is missing beside this
 				// assembly, rather than returning null.
-				return Assembly.LoadFrom(core_assemblyPath);
+				return Assembly.LoadFrom(coreAssemblyPath);
 			}
 
 			return null;

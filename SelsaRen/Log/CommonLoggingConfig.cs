@@ -49,7 +49,7 @@ namespace SelsaRen.Log
 			{
 				// Common's catch-all level is int.MaxValue, which a plain cast would not map to
 				// the engine's EVERYTHING value, so it is handled separately.
-				return (LogMessageLevel)LogMessageLevel.EVERYTHING;
+				return LogMessageLevel.EVERYTHING;
 			}
 			else
 			{
