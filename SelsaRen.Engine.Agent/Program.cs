@@ -90,11 +90,9 @@ namespace SelsaRen.Engine.Agent
                 ConfigureEngine();
             }
 
-            var m_version = Assembly.GetEntryAssembly().GetName().Version;
-            Logger.Info(string.Format("SelsaRen Engine Agent {0}.{1}.{2} - Duplicating Handle", m_version.Major, m_version.Minor, m_version.Revision));
-            int result = CoreEngineer.RunHandleDuplicator(processIdString);
-
-            return result;
+            var version = Assembly.GetEntryAssembly().GetName().Version;
+            Logger.Info(string.Format("SelsaRen Engine Agent {0}.{1}.{2} - Duplicating Handle", version.Major, version.Minor, version.Revision));
+            return CoreEngineer.RunHandleDuplicator(processIdString);
         }
 
         private static void RunAgent()
