@@ -31,7 +31,7 @@ namespace SelsaRen.Recover.Controls
         /// </summary>
         public override bool ShowNext
         {
-            // The step has no Next button; it advances only through SelectOptioon, which calls
+            // The step has no Next button; it advances only through SelectOption, which calls
             // GoNext.
             get { return false; }
         }
@@ -73,10 +73,10 @@ namespace SelsaRen.Recover.Controls
                     HelpMeDecide();
                     break;
                 case 1:
-                    SelectOptioon(true);
+                    SelectOption(true);
                     break;
                 case 2:
-                    SelectOptioon(false);
+                    SelectOption(false);
                     break;
             }
         }
@@ -98,7 +98,7 @@ namespace SelsaRen.Recover.Controls
                 case 3:
                     //irrelevant, unable to check the online transaction log
                     MetroMessage.Warning(this, GuiStrings.ScrapingInfo, MessageBoxButtons.OK);
-                    SelectOptioon(false);
+                    SelectOption(false);
                     return;
                 case 1:
                 case 2:
@@ -119,7 +119,7 @@ namespace SelsaRen.Recover.Controls
             else if (result == DialogResult.No)
             {
                 //go next without setting extra sources
-                SelectOptioon(true);
+                SelectOption(true);
                 return;
             }
 
@@ -136,7 +136,7 @@ namespace SelsaRen.Recover.Controls
                 // A Yes to any source question records that sources are available, even though the
                 // online log was reported truncated.
                 MetroMessage.Info(this, GuiStrings.AddBackups);
-                SelectOptioon(true);
+                SelectOption(true);
                 return;
             }
 
@@ -151,14 +151,14 @@ namespace SelsaRen.Recover.Controls
             else if (result == DialogResult.Yes)
             {
                 MetroMessage.Info(this, GuiStrings.AddDetached);
-                SelectOptioon(true);
+                SelectOption(true);
                 return;
             }
 
             //no TLOG available
             MetroMessage.Warning(this, GuiStrings.NoTlogWarning, MessageBoxButtons.OK);
             // This is reached only when the log is truncated and no backup or detached log exists.
-            SelectOptioon(false);
+            SelectOption(false);
             return;
 
         }
@@ -167,7 +167,7 @@ namespace SelsaRen.Recover.Controls
         /// Set the AdditionalSourcesAvailable property on the model
         /// </summary>
         /// <param name="additionalSourcesAvailable"></param>
-        private void SelectOptioon(bool additionalSourcesAvailable)
+        private void SelectOption(bool additionalSourcesAvailable)
         {
             // This is set before GoNext so the following step reads the chosen value.
             Model.AdditionalSourcesAvailable = additionalSourcesAvailable;

@@ -226,11 +226,11 @@ namespace SelsaRen.Recover.Controls
 
             // Names containing a square bracket are refused, and the warning names the first
             // bracket found.
-            foreach (var forbidenChar in m_invalidChars)
+            foreach (var forbiddenChar in m_invalidChars)
             {
-                if(databaseName.Contains(forbidenChar))
+                if(databaseName.Contains(forbiddenChar))
                 {
-                    MetroMessage.Warning(this, string.Format(GuiStrings.InvalidCharsDatabaseName, forbidenChar), MessageBoxButtons.OK);
+                    MetroMessage.Warning(this, string.Format(GuiStrings.InvalidCharsDatabaseName, forbiddenChar), MessageBoxButtons.OK);
                     return false;
                 }
             }

@@ -143,7 +143,7 @@ namespace SelsaRen.Tests
             Start("btnDataRecoveryDelete", () =>
             {
                 Login(m_name);
-                Gui.Call(Page<Control>("additionalSourcesPrompt"), "SelectOptioon", true);
+                Gui.Call(Page<Control>("additionalSourcesPrompt"), "SelectOption", true);
                 Assert.Equal(WizardStep.Datasources, Model.CurrentStep);
                 Control sources = Page<Control>("datasourceSelection");
                 Assert.True(Gui.WaitFor(() => !Gui.Get<Control>(sources, "tlpProgress").Visible));
@@ -184,7 +184,7 @@ namespace SelsaRen.Tests
             Start("btnDataRecoveryDrop", () =>
             {
                 Login(m_name);
-                Gui.Call(Page<Control>("additionalSourcesPrompt"), "SelectOptioon", false);
+                Gui.Call(Page<Control>("additionalSourcesPrompt"), "SelectOption", false);
                 Assert.Equal(WizardStep.TimeRange, Model.CurrentStep);
                 Next();
                 script = SaveScript();

@@ -38,8 +38,8 @@ namespace SelsaRen.Log.Classes
         /// Show wait form
         /// </summary>
         /// <param name="caption">Caption of the wait form</param>
-        /// <param name="descrption">Description of the wait form</param>
-        public static void Show(string caption = null, string descrption = null)
+        /// <param name="description">Description of the wait form</param>
+        public static void Show(string caption = null, string description = null)
         {
             // Opens the form only when it is hidden, so repeated Show calls just replace the text;
             // a null argument clears the old text.
@@ -52,7 +52,7 @@ namespace SelsaRen.Log.Classes
             s_splashScreenManager.SetWaitFormCaption(caption ?? "");
 
             // Set form description
-            s_splashScreenManager.SetWaitFormDescription(descrption ?? "");
+            s_splashScreenManager.SetWaitFormDescription(description ?? "");
         }
     }
 }
