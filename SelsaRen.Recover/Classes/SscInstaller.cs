@@ -17,8 +17,8 @@ namespace SelsaRen.Recover.Classes
         private const string AGENT_COMMUNICATION_DLL = "SelsaRen.Engine.Communication.dll";
         private const string AGENT_BASE_DLL = "SelsaRen.Base.dll";
         private const string AGENT_ENGINE_DLL = "SelsaRen.Engine.dll";
-        private const string AGENT_HANDLE64_DLL = "HandleDuplicatorx64.exe";
-        private const string AGENT_HANDLE86_DLL = "HandleDuplicatorx86.exe";
+        private const string AGENT_HANDLE64_EXE = "HandleDuplicatorx64.exe";
+        private const string AGENT_HANDLE86_EXE = "HandleDuplicatorx86.exe";
         private const string AGENT_CORE64_DLL = "SelsaRen.LogCorex64.dll";
         private const string AGENT_CORE86_DLL = "SelsaRen.LogCorex86.dll";
         private const string VC_REDIST_64_FILENAME = "vcredist_x64.exe";
@@ -40,8 +40,8 @@ namespace SelsaRen.Recover.Classes
             files.Add(new SelsaRen.Ssc.Installer.RemoteFile(AGENT_COMMUNICATION_DLL));
             files.Add(new SelsaRen.Ssc.Installer.RemoteFile(AGENT_BASE_DLL));
             files.Add(new SelsaRen.Ssc.Installer.RemoteFile(AGENT_ENGINE_DLL));
-            files.Add(new SelsaRen.Ssc.Installer.RemoteFile(AGENT_HANDLE86_DLL));
-            files.Add(new SelsaRen.Ssc.Installer.RemoteFile(AGENT_HANDLE64_DLL));
+            files.Add(new SelsaRen.Ssc.Installer.RemoteFile(AGENT_HANDLE86_EXE));
+            files.Add(new SelsaRen.Ssc.Installer.RemoteFile(AGENT_HANDLE64_EXE));
             files.Add(new SelsaRen.Ssc.Installer.RemoteFile(AGENT_CORE64_DLL));
             files.Add(new SelsaRen.Ssc.Installer.RemoteFile(AGENT_CORE86_DLL));
             // Both redistributables ship with quiet, no-restart arguments; only the 64-bit one

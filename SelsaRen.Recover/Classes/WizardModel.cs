@@ -209,27 +209,27 @@ namespace SelsaRen.Recover.Classes
         /// <returns></returns>
         private bool CheckOutputDatabaseVersions()
         {
-            SelsaRen.Common.Db.Database input = null;
-            SelsaRen.Common.Db.Database output = null;
+            SelsaRen.Common.Db.Database target = null;
+            SelsaRen.Common.Db.Database source = null;
 
             try
             {
-                // The input session is copied from the recovery session with its database name
+                // The target session is copied from the recovery session with its database name
                 // cleared, so it connects at server level to read the server version.
-                SelsaRen.Common.Db.CurrentSession inputSession = new SelsaRen.Common.Db.CurrentSession();
+                SelsaRen.Common.Db.CurrentSession targetSession = new SelsaRen.Common.Db.CurrentSession();
 
-                inputSession.Clone(Project.RecoverySession);
-                inputSession.DatabaseName = "";
-                input = new SelsaRen.Common.Db.Database(inputSession);
+                targetSession.Clone(Project.RecoverySession);
+                targetSession.DatabaseName = "";
+                target = new SelsaRen.Common.Db.Database(targetSession);
 
-                output = new SelsaRen.Common.Db.Database(Project.Session);
+                source = new SelsaRen.Common.Db.Database(Project.Session);
 
-                input.Connect();
-                output.Connect();
+                target.Connect();
+                source.Connect();
 
-                // False when the input server is older than the output server; any connection
+                // False when the target server is older than the source server; any connection
                 // error also gives false, so the user is asked to confirm.
-                if (input.ServerVersion < output.ServerVersion)
+                if (target.ServerVersion < source.ServerVersion)
                     return false;
 
                 return true;
@@ -237,14 +237,14 @@ namespace SelsaRen.Recover.Classes
             catch { return false; }
             finally
             {
-                if (input != null)
+                if (target != null)
                 {
-                    input.CloseConnection();
+                    target.CloseConnection();
                 }
 
-                if (output != null)
+                if (source != null)
                 {
-                    output.CloseConnection();
+                    source.CloseConnection();
                 }
             }
         }

@@ -118,7 +118,7 @@ namespace SelsaRen.Recover.Controls
             this.gcMain.Gallery.ShowItemText = true;
             this.gcMain.Gallery.ShowScrollBar = DevExpress.XtraBars.Ribbon.Gallery.ShowScrollBar.Hide;
             this.gcMain.Gallery.StretchItems = true;
-            this.gcMain.Gallery.ItemClick += new DevExpress.XtraBars.Ribbon.GalleryItemClickEventHandler(this.galleryControl1_Gallery_ItemClick);
+            this.gcMain.Gallery.ItemClick += new DevExpress.XtraBars.Ribbon.GalleryItemClickEventHandler(this.gcMain_Gallery_ItemClick);
             this.gcMain.ImeMode = System.Windows.Forms.ImeMode.NoControl;
             this.gcMain.Location = new System.Drawing.Point(0, 0);
             this.gcMain.Name = "gcMain";

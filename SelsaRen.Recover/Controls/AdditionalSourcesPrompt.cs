@@ -63,7 +63,7 @@ namespace SelsaRen.Recover.Controls
         /// </summary>
         /// <param name="sender">Source of the event</param>
         /// <param name="e">Event arguments</param>
-        private void galleryControl1_Gallery_ItemClick(object sender, DevExpress.XtraBars.Ribbon.GalleryItemClickEventArgs e)
+        private void gcMain_Gallery_ItemClick(object sender, DevExpress.XtraBars.Ribbon.GalleryItemClickEventArgs e)
         {
             // Value is set in the designer to 0, 1 or 2 and is boxed as int. Any other value, or a
             // non-int, does nothing here or throws on unboxing.

@@ -1025,15 +1025,15 @@ namespace SelsaRen.Recover.Controls
 		{
 			foreach (DataSourceWrapper serverWrapper in m_dataSource)
 			{
-				foreach (DataSourceWrapper serverSide in serverWrapper.Children)
+				foreach (DataSourceWrapper sourceWrapper in serverWrapper.Children)
 				{
-					if (serverSide.Type == SourceType.BackupFile && serverSide.HasChildren)
+					if (sourceWrapper.Type == SourceType.BackupFile && sourceWrapper.HasChildren)
 					{
-						foreach (DataSourceWrapper ssbwrapper in serverSide.Children)
+						foreach (DataSourceWrapper backupSetWrapper in sourceWrapper.Children)
 						{
-							if (NodeSelected(ssbwrapper))
+							if (NodeSelected(backupSetWrapper))
 							{
-								if (ssbwrapper.BackupSetType == SelsaRen.Engine.BackupType.Database)
+								if (backupSetWrapper.BackupSetType == SelsaRen.Engine.BackupType.Database)
 									return true;
 							}
 						}

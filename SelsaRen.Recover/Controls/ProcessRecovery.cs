@@ -245,10 +245,10 @@ namespace SelsaRen.Recover.Controls
 
             // Depending on the recovery action (create script or recover to database), 
             // we will show different controls
-            bool action = Model.Project.RecoveryAction == OutputType.CreateScript;
+            bool createScript = Model.Project.RecoveryAction == OutputType.CreateScript;
             // The script and folder links exist only for the create-script action; for recovery to
             // database the whole group stays hidden.
-            lcgScript.Visibility = action ? DevExpress.XtraLayout.Utils.LayoutVisibility.Always : DevExpress.XtraLayout.Utils.LayoutVisibility.Never;
+            lcgScript.Visibility = createScript ? DevExpress.XtraLayout.Utils.LayoutVisibility.Always : DevExpress.XtraLayout.Utils.LayoutVisibility.Never;
 
             // Depending type of output, we will show different controls 
             bool isBlobRecovery = Model.Project.RecoveryType == RecoverType.ActiveBlobs || Model.Project.RecoveryType == RecoverType.LostBlobs ? true : false;
@@ -257,7 +257,7 @@ namespace SelsaRen.Recover.Controls
             layoutScript.Visibility = !isBlobRecovery ? DevExpress.XtraLayout.Utils.LayoutVisibility.Always : DevExpress.XtraLayout.Utils.LayoutVisibility.Never;
 
             // Set the text only if we are creating script - in this case option "recover to database" is hidden
-            if (action)
+            if (createScript)
             {
                 layoutScript.Text = GuiStrings.ViewScript;
                 layoutFolder.Text = GuiStrings.OpenFolder;

@@ -31,7 +31,7 @@ namespace SelsaRen.Recover.Controls
         private DevExpress.XtraEditors.CheckEdit rbLast;
         private DevExpress.XtraLayout.LayoutControlItem layoutControlItem5;
         private DevExpress.XtraLayout.LayoutControlItem layoutUnknown;
-        private DevExpress.XtraLayout.LayoutControlItem layout60minuts;
+        private DevExpress.XtraLayout.LayoutControlItem layoutLast;
         private DevExpress.XtraLayout.EmptySpaceItem emptySpaceItem1;
         private DevExpress.XtraEditors.SpinEdit udLastNHours;
         private DevExpress.XtraLayout.EmptySpaceItem emptySpaceItem4;
@@ -225,7 +225,7 @@ namespace SelsaRen.Recover.Controls
             emptySpaceItem2 = new DevExpress.XtraLayout.EmptySpaceItem();
             emptySpaceItem3 = new DevExpress.XtraLayout.EmptySpaceItem();
             layoutUnknown = new DevExpress.XtraLayout.LayoutControlItem();
-            layout60minuts = new DevExpress.XtraLayout.LayoutControlItem();
+            layoutLast = new DevExpress.XtraLayout.LayoutControlItem();
             layoutControlItem5 = new DevExpress.XtraLayout.LayoutControlItem();
             emptySpaceItem1 = new DevExpress.XtraLayout.EmptySpaceItem();
             layoutLastHours = new DevExpress.XtraLayout.LayoutControlItem();
@@ -255,7 +255,7 @@ namespace SelsaRen.Recover.Controls
             ((ISupportInitialize)emptySpaceItem2).BeginInit();
             ((ISupportInitialize)emptySpaceItem3).BeginInit();
             ((ISupportInitialize)layoutUnknown).BeginInit();
-            ((ISupportInitialize)layout60minuts).BeginInit();
+            ((ISupportInitialize)layoutLast).BeginInit();
             ((ISupportInitialize)layoutControlItem5).BeginInit();
             ((ISupportInitialize)emptySpaceItem1).BeginInit();
             ((ISupportInitialize)layoutLastHours).BeginInit();
@@ -413,7 +413,7 @@ namespace SelsaRen.Recover.Controls
                 emptySpaceItem2,
                 emptySpaceItem3,
                 layoutUnknown,
-                layout60minuts,
+                layoutLast,
                 layoutControlItem5,
                 emptySpaceItem1,
                 layoutLastHours,
@@ -496,14 +496,14 @@ namespace SelsaRen.Recover.Controls
             layoutUnknown.TextSize = new System.Drawing.Size(0, 0);
             layoutUnknown.TextVisible = false;
             // 
-            // layout60minuts
+            // layoutLast
             // 
-            layout60minuts.Control = rbLast;
-            layout60minuts.Location = new System.Drawing.Point(10, 30);
-            layout60minuts.Name = "layout60minuts";
-            layout60minuts.Size = new System.Drawing.Size(46, 24);
-            layout60minuts.TextSize = new System.Drawing.Size(0, 0);
-            layout60minuts.TextVisible = false;
+            layoutLast.Control = rbLast;
+            layoutLast.Location = new System.Drawing.Point(10, 30);
+            layoutLast.Name = "layoutLast";
+            layoutLast.Size = new System.Drawing.Size(46, 24);
+            layoutLast.TextSize = new System.Drawing.Size(0, 0);
+            layoutLast.TextVisible = false;
             // 
             // layoutControlItem5
             // 
@@ -627,7 +627,7 @@ namespace SelsaRen.Recover.Controls
             ((ISupportInitialize)emptySpaceItem2).EndInit();
             ((ISupportInitialize)emptySpaceItem3).EndInit();
             ((ISupportInitialize)layoutUnknown).EndInit();
-            ((ISupportInitialize)layout60minuts).EndInit();
+            ((ISupportInitialize)layoutLast).EndInit();
             ((ISupportInitialize)layoutControlItem5).EndInit();
             ((ISupportInitialize)emptySpaceItem1).EndInit();
             ((ISupportInitialize)layoutLastHours).EndInit();
