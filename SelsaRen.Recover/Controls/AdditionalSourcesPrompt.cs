@@ -89,19 +89,19 @@ namespace SelsaRen.Recover.Controls
             DialogResult result;
             DatabaseRecoveryMode recoveryMode = Model.Project.Database.DatabaseRecoveryModel;
 
-            // The values -1, 0 and 3 skip every question and record that no sources are available.
+            // Unknown, None and Simple skip every question and record that no sources are available.
             // Any other value goes on to the questions.
-            switch ((int) recoveryMode) 
+            switch (recoveryMode) 
             {
-                case -1:
-                case 0:
-                case 3:
+                case DatabaseRecoveryMode.Unknown:
+                case DatabaseRecoveryMode.None:
+                case DatabaseRecoveryMode.Simple:
                     //irrelevant, unable to check the online transaction log
                     MetroMessage.Warning(this, GuiStrings.ScrapingInfo, MessageBoxButtons.OK);
                     SelectOption(false);
                     return;
-                case 1:
-                case 2:
+                case DatabaseRecoveryMode.Full:
+                case DatabaseRecoveryMode.BulkLogged:
                     break;
                 default:
                     break;
