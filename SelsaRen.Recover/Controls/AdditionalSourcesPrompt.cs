@@ -42,19 +42,19 @@ namespace SelsaRen.Recover.Controls
         /// </summary>
         private void ApplyUILanguage()
         {
-            ((DevExpress.XtraBars.Ribbon.Gallery.BaseGallery) gcMain.Gallery).Groups[0].Items[0].Caption =
+            gcMain.Gallery.Groups[0].Items[0].Caption =
                 GuiStrings.HelpMeDecide;
-            ((DevExpress.XtraBars.Ribbon.Gallery.BaseGallery) gcMain.Gallery).Groups[0].Items[0].Description =
+            gcMain.Gallery.Groups[0].Items[0].Description =
                 GuiStrings.HelpMeDecideDetail;
 
-            ((DevExpress.XtraBars.Ribbon.Gallery.BaseGallery) gcMain.Gallery).Groups[0].Items[1].Caption =
+            gcMain.Gallery.Groups[0].Items[1].Caption =
                 GuiStrings.SeveralSourcesAvailable;
-            ((DevExpress.XtraBars.Ribbon.Gallery.BaseGallery) gcMain.Gallery).Groups[0].Items[1].Description =
+            gcMain.Gallery.Groups[0].Items[1].Description =
                 GuiStrings.SeveralSourcesAvailableDetail;
 
-            ((DevExpress.XtraBars.Ribbon.Gallery.BaseGallery) gcMain.Gallery).Groups[0].Items[2].Caption =
+            gcMain.Gallery.Groups[0].Items[2].Caption =
                 GuiStrings.NoDatasourceAvailable;
-            ((DevExpress.XtraBars.Ribbon.Gallery.BaseGallery) gcMain.Gallery).Groups[0].Items[2].Description =
+            gcMain.Gallery.Groups[0].Items[2].Description =
                 GuiStrings.NoDatasourceAvailableDetail;
         }
 

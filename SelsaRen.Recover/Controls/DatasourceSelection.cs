@@ -859,7 +859,7 @@ namespace SelsaRen.Recover.Controls
 		{
 			// Example: Position 3 of Maximum 4 shows 75; with Maximum 0 the float division is not
 			// finite and the cast gives no meaningful percent.
-			int percent = (int)((float)pgProgress.Position / (float)pgProgress.Properties.Maximum * 100);
+			int percent = (int)((float)pgProgress.Position / pgProgress.Properties.Maximum * 100);
 			e.DisplayText = string.Format(GuiStrings.ReadingLogs, percent);
 		}
 

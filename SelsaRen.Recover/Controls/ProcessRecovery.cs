@@ -204,7 +204,7 @@ namespace SelsaRen.Recover.Controls
                 string customArguments = String.Format("\"{0}\" {1}", RecoverCommon.RootOptions.OtherEditorString, RecoverCommon.RootOptions.OtherEditorArguments);
                 // If the editor cannot be shown for any reason, the handler falls back to opening
                 // the folder link instead.
-                Editors.ShowEditor((IWin32Window)Parent, databaseInfo, Model.Project.OutputScriptPath, Model.Project.OutputScriptPath, true, RecoverCommon.RootOptions.CurrentEditorType, customArguments);
+                Editors.ShowEditor(Parent, databaseInfo, Model.Project.OutputScriptPath, Model.Project.OutputScriptPath, true, RecoverCommon.RootOptions.CurrentEditorType, customArguments);
             }
             catch
             {
