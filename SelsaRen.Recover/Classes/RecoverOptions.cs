@@ -104,7 +104,6 @@ namespace SelsaRen.Recover.Classes
             options.IntermediaryDir = IntermediaryDir;
             options.CurrentEditorType = CurrentEditorType;
             options.LastBackupPath = LastBackupPath;
-            options.CurrentEditorType = CurrentEditorType;
             options.OtherEditorArguments = OtherEditorArguments;
             options.OtherEditorString = OtherEditorString;
             // The session is filled through Clone on the target's own instance rather than by

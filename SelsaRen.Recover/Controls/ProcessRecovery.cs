@@ -251,7 +251,7 @@ namespace SelsaRen.Recover.Controls
             lcgScript.Visibility = createScript ? DevExpress.XtraLayout.Utils.LayoutVisibility.Always : DevExpress.XtraLayout.Utils.LayoutVisibility.Never;
 
             // Depending type of output, we will show different controls 
-            bool isBlobRecovery = Model.Project.RecoveryType == RecoverType.ActiveBlobs || Model.Project.RecoveryType == RecoverType.LostBlobs ? true : false;
+            bool isBlobRecovery = Model.Project.RecoveryType == RecoverType.ActiveBlobs || Model.Project.RecoveryType == RecoverType.LostBlobs;
             // Blob recovery produces a folder of values rather than a script file, so only the
             // folder link is kept.
             layoutScript.Visibility = !isBlobRecovery ? DevExpress.XtraLayout.Utils.LayoutVisibility.Always : DevExpress.XtraLayout.Utils.LayoutVisibility.Never;
