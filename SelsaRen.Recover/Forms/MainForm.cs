@@ -15,7 +15,6 @@ namespace SelsaRen.Recover.Forms
     using SelsaRen.Recover.Classes;
     using SelsaRen.Recover.Controls;
     using SelsaRen.Recover.Properties;
-    using Forms;
     using DevExpress.XtraBars;
     using DevExpress.XtraBars.Ribbon;
     using DevExpress.Skins.XtraForm;
