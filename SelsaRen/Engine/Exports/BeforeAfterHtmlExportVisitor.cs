@@ -35,7 +35,7 @@ namespace SelsaRen.Engine.Exports
         /// <summary>
         /// Holds the name of the path where the xsl(formatting) file is located
         /// </summary>
-        private readonly string m_xlsPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) +
+        private readonly string m_xslPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) +
 	        "\\converterBeforeAfter.xsl";
 
         /// <summary>
@@ -138,7 +138,7 @@ namespace SelsaRen.Engine.Exports
 
                 // The style sheet's CSS_FILE and APPLICATION_NAME placeholders are replaced as
                 // plain text, so the CSS is inlined into the style sheet rather than referenced.
-                var xslFileText = File.ReadAllText(m_xlsPath);
+                var xslFileText = File.ReadAllText(m_xslPath);
                 var cssText = File.ReadAllText(m_cssFile);
                 xslFileText = xslFileText.Replace("CSS_FILE", cssText);
                 xslFileText = xslFileText.Replace("APPLICATION_NAME", m_productName);

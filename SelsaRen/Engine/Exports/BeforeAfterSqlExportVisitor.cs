@@ -43,7 +43,7 @@ END";
         /// The value order is fixed by the operation table: LSN, database hash, begin time,
         /// operation type, schema, table, user, duration in milliseconds, reconstructed bit.
         /// </summary>
-        private const string INESRT_OPERATION_FORMAT = @"INSERT INTO {0}_BEFORE_AFTER_OPERATION VALUES({1}, {2}, {3}, {4}, {5}, {6}, {7}, {8}, {9});";
+        private const string INSERT_OPERATION_FORMAT = @"INSERT INTO {0}_BEFORE_AFTER_OPERATION VALUES({1}, {2}, {3}, {4}, {5}, {6}, {7}, {8}, {9});";
 
         /// <summary>
         /// The trailing newline is needed because OutputDetailsLine writes this with
@@ -300,7 +300,7 @@ END";
 
             // A missing begin time or duration becomes an unquoted NULL. All other values go
             // through the formatter.
-            WriteLineFormatRaw(INESRT_OPERATION_FORMAT, m_companyName,
+            WriteLineFormatRaw(INSERT_OPERATION_FORMAT, m_companyName,
                 m_formatter.FormatToRaw((Lsn)operation.Lsn),
                 m_formatter.FormatToRaw(m_databaseStringHash),
                 operation.Transaction.BeginTime.HasValue ? m_formatter.FormatToRaw(ExportVisitorHelpers.DateToSqlString(operation.Transaction.BeginTime.Value)) : "NULL",

@@ -23,7 +23,7 @@ namespace SelsaRen.Engine.Exports
 
         #region Members
         // Private readonly
-        private readonly string m_xlsPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "converter.xsl");
+        private readonly string m_xslPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "converter.xsl");
 
         // Private constants
         private const string VERBOSE_HTML_TRANSFORM = "Converting exported data to HTML...";
@@ -77,19 +77,19 @@ namespace SelsaRen.Engine.Exports
             }
             // Name carries a timestamp to the second; the template is written to disk because Load
             // is given a path.
-            var tempXlsFilePath = Path.Combine(temporaryFilesDir, String.Format("Converter{0}.xsl", DateTime.Now.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture)));
+            var tempXslFilePath = Path.Combine(temporaryFilesDir, String.Format("Converter{0}.xsl", DateTime.Now.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture)));
             string tmpedFile = string.Empty;
             try
             {
                 Logger.Info(VERBOSE_HTML_TRANSFORM);
-                var xslContent = File.ReadAllText(m_xlsPath);
+                var xslContent = File.ReadAllText(m_xslPath);
                 string actualCssFile = File.ReadAllText(m_cssFile);
                 // The CSS is inlined into the stylesheet so the HTML does not depend on the
                 // external file.
                 xslContent = xslContent.Replace("CSS_FILE", actualCssFile);
                 xslContent = xslContent.Replace("APPLICATION_NAME", m_productName);
-                File.WriteAllText(tempXlsFilePath, xslContent, Encoding.Unicode);
-                xslCompiler.Load(tempXlsFilePath);
+                File.WriteAllText(tempXslFilePath, xslContent, Encoding.Unicode);
+                xslCompiler.Load(tempXslFilePath);
                 using (StreamWriter sw = StreamWriterCreator.Create(m_htmlFileName, false, Encoding.Unicode))
                 using (XmlWriter htmlWriter = XmlWriter.Create(sw))
                 {
@@ -114,7 +114,7 @@ namespace SelsaRen.Engine.Exports
                 // Intermediate files are deleted even after a failed transform; only the HTML
                 // output is left.
                 File.Delete(FileName);
-                File.Delete(tempXlsFilePath);
+                File.Delete(tempXslFilePath);
 
                 xslCompiler.TemporaryFiles.Delete();
                 // Reported in finally so the UI job always ends, even when the export fails.

@@ -717,13 +717,13 @@ namespace SelsaRen.Engine.Exports
                 else
                 {
                     // Primary key or clustered index exist
-                    ret = GetWhereFieldsResult.PrimaryKeyExsits;
+                    ret = GetWhereFieldsResult.PrimaryKeyExists;
                 }
             }
             else
             {
                 // No primary key or clustered index warning
-                ret = GetWhereFieldsResult.PrimaryKeyNotExsits;
+                ret = GetWhereFieldsResult.PrimaryKeyNotExists;
             }
             if (fields == null || fields.Count == 0)
             {
@@ -853,7 +853,7 @@ namespace SelsaRen.Engine.Exports
             switch (result)
             {
                 // The warning comment goes at the start of the clause, before the first condition.
-                case GetWhereFieldsResult.PrimaryKeyNotExsits:
+                case GetWhereFieldsResult.PrimaryKeyNotExists:
                     whereClause.Append(NO_PRIMARY_KEY_OR_CLUSTERED_INDEX_WARNING);
                     break;
                 case GetWhereFieldsResult.PrimaryKeyWithBlobExists:
@@ -1214,12 +1214,12 @@ namespace SelsaRen.Engine.Exports
         /// </summary>
         private enum GetWhereFieldsResult
         {
-            PrimaryKeyExsits,
+            PrimaryKeyExists,
             PrimaryKeyWithBlobExists,
-            PrimaryKeyNotExsits,
+            PrimaryKeyNotExists,
             /// <summary>
             /// Only this result stops a statement being written. PrimaryKeyWithBlobExists and
-            /// PrimaryKeyNotExsits still give a WHERE clause, with a warning comment in front.
+            /// PrimaryKeyNotExists still give a WHERE clause, with a warning comment in front.
             /// </summary>
             AllFieldsAreBlob
         }
