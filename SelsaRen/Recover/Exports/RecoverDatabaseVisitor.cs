@@ -60,7 +60,7 @@ namespace SelsaRen.Recover.Exports
         /// <summary>
         /// Columns of a user-defined type are declared with their underlying SQL Server type.
         /// </summary>
-        protected override string GetDecleration(IColumn column)
+        protected override string GetDeclaration(IColumn column)
         {
             if (column.UserTypeId >= RecoverVisitor.LOWEST_USER_DEFINED_TYPE_ID)
                 return (column as Column).SqlServerTypeDeclaration;

@@ -300,7 +300,7 @@ namespace SelsaRen.Recover.Exports
                 string fileOutputName = string.Format(CultureInfo.InvariantCulture, "UnknownTable_{0}", m_uniqueIndex);
                 if (visited.Table != null)
                 {
-                    string tableName = ReplaceInvaildFilenameChars(visited.Table.Name);
+                    string tableName = ReplaceInvalidFilenameChars(visited.Table.Name);
                     fileOutputName = string.Format(CultureInfo.InvariantCulture, "Blob_{0}_{1}.blob", tableName, m_uniqueIndex);
                 }
 
@@ -421,7 +421,7 @@ namespace SelsaRen.Recover.Exports
         {
         }
 
-        protected virtual string GetDecleration(IColumn column)
+        protected virtual string GetDeclaration(IColumn column)
         {
             return column.FullTypeDeclaration;
         }
@@ -477,7 +477,7 @@ namespace SelsaRen.Recover.Exports
             return true;
         }
 
-        private static string ReplaceInvaildFilenameChars(string inputFileName)
+        private static string ReplaceInvalidFilenameChars(string inputFileName)
         {
             for (int i = 0; i < InvalidPathChars.Length; i++)
             {
@@ -542,7 +542,7 @@ namespace SelsaRen.Recover.Exports
                         result.Append(",\r\n");
                     isFirstLine = false;
                     var internalColumn = column as Column;
-                    result.AppendFormat("\t\t[{0}] {1}", EscapeIdentifier(column.Name), GetDecleration(column));
+                    result.AppendFormat("\t\t[{0}] {1}", EscapeIdentifier(column.Name), GetDeclaration(column));
                     //We want to add collations to all columns that are non UDTs
                     if (column.CollationId != 0 && column.UserTypeId < LOWEST_USER_DEFINED_TYPE_ID)
                         result.AppendFormat(" COLLATE {0}", column.CollationName);
