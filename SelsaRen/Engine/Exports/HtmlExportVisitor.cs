@@ -39,13 +39,13 @@ namespace SelsaRen.Engine.Exports
         private string FixXmlFile(string fileName)
         {
             // Writes to a new name with a GUID suffix, so the source XML is never overwritten.
-            string partOneName = String.Format("{0}.{1}", fileName, Guid.NewGuid());
+            string newFileName = String.Format("{0}.{1}", fileName, Guid.NewGuid());
 
             string line = null;
 
             using (TextReader tr = File.OpenText(fileName))
             {
-                using (StreamWriter sw = StreamWriterCreator.Create(partOneName, false, Encoding.Unicode))
+                using (StreamWriter sw = StreamWriterCreator.Create(newFileName, false, Encoding.Unicode))
                 {
                     while ((line = tr.ReadLine()) != null)
                     {
@@ -57,7 +57,7 @@ namespace SelsaRen.Engine.Exports
                 }
             }
 
-            return partOneName;
+            return newFileName;
         }
         #endregion
 
@@ -78,7 +78,7 @@ namespace SelsaRen.Engine.Exports
             // Name carries a timestamp to the second; the template is written to disk because Load
             // is given a path.
             var tempXslFilePath = Path.Combine(temporaryFilesDir, String.Format("Converter{0}.xsl", DateTime.Now.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture)));
-            string tmpedFile = string.Empty;
+            string fixedFileName = string.Empty;
             try
             {
                 Logger.Info(VERBOSE_HTML_TRANSFORM);
@@ -93,8 +93,8 @@ namespace SelsaRen.Engine.Exports
                 using (StreamWriter sw = StreamWriterCreator.Create(m_htmlFileName, false, Encoding.Unicode))
                 using (XmlWriter htmlWriter = XmlWriter.Create(sw))
                 {
-                    tmpedFile = FixXmlFile(FileName);
-                    xslCompiler.Transform(tmpedFile, htmlWriter);
+                    fixedFileName = FixXmlFile(FileName);
+                    xslCompiler.Transform(fixedFileName, htmlWriter);
                 }
             }
             catch (Exception ex)
@@ -106,9 +106,9 @@ namespace SelsaRen.Engine.Exports
             {
                 // Empty when the failure came before FixXmlFile, so there is no escaped copy to
                 // delete.
-                if (!string.IsNullOrEmpty(tmpedFile))
+                if (!string.IsNullOrEmpty(fixedFileName))
                 {
-                    File.Delete(tmpedFile);
+                    File.Delete(fixedFileName);
                 }
 
                 // Intermediate files are deleted even after a failed transform; only the HTML

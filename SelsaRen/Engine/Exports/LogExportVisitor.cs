@@ -189,7 +189,7 @@ namespace SelsaRen.Engine.Exports
         /// <summary>
         /// Returns the specified value if the column is included in the list of columns to be exported, or if the list is empty; otherwise, null.
         /// </summary>
-        public Nullable<T> NullableIfColumnNotIncluded2<T>(LocalAuditorForLogClient.Column column, Nullable<T> value) where T : struct
+        public Nullable<T> NullIfColumnNotIncluded<T>(LocalAuditorForLogClient.Column column, Nullable<T> value) where T : struct
         {
             // An excluded column returns null even when the value is set; an included one passes
             // the value through, null included.

@@ -468,8 +468,8 @@ namespace SelsaRen.Engine.Exports
                     /* {2} AFFECTED OBJECT NAME    */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.AffectedObjectName, operation.AffectedObjectName)),
                     /* {3} USERNAME                */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.Username, operation.Transaction.UserName)),
                     /* {4} TRANSID                 */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded(LocalAuditorForLogClient.Column.TransactionId, operation.TransId)),
-                    /* {5} BEGIN_TIME              */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded2(LocalAuditorForLogClient.Column.BeginTime, operation.Transaction.BeginTime)),
-                    /* {6} END_TIME                */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded2(LocalAuditorForLogClient.Column.EndTime, operation.Transaction.EndTime)),
+                    /* {5} BEGIN_TIME              */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.BeginTime, operation.Transaction.BeginTime)),
+                    /* {6} END_TIME                */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.EndTime, operation.Transaction.EndTime)),
                     /* {7} DESCRIPTION             */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.Description, operation.Transaction.Description)),
                     /* {8} APPLICATION             */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded(LocalAuditorForLogClient.Column.Spid, operation.Transaction.Spid)),
                     /* {9} SERVER NAME             */ m_formatter.FormatToRaw(this.ServerName),
@@ -479,8 +479,8 @@ namespace SelsaRen.Engine.Exports
                     /* {13} PARENT OBJECT SCHEMA   */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.ParentObjectSchema, operation.ParentObjectSchema)),
                     /* {14} PARENT OBJECT NAME     */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.ParentObjectName, operation.ParentObjectName)),
                     /* {15} PREV OPERATION LSN     */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded(LocalAuditorForLogClient.Column.PreviousOperationLsn, operation.PreviousOperationLsn)),
-                    /* {16} DURATION               */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded2(LocalAuditorForLogClient.Column.Duration, operation.Transaction.Duration)),
-                    /* {17} LOG ON TIME            */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded2(LocalAuditorForLogClient.Column.LogOnTime, operation.Transaction.LogOnTime)),
+                    /* {16} DURATION               */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.Duration, operation.Transaction.Duration)),
+                    /* {17} LOG ON TIME            */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.LogOnTime, operation.Transaction.LogOnTime)),
                     /* {18} TABLE PREFIX           */ m_companyName
                 );
             // Indents the single detail row one level under its operation header. The decrement
@@ -664,8 +664,8 @@ namespace SelsaRen.Engine.Exports
                     /* {2} TABLE NAME             */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.AffectedObjectName, operation.Table.Name)),
                     /* {3} USER NAME              */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.Username, operation.Transaction.UserName)), 
                     /* {4} TRANS ID               */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded(LocalAuditorForLogClient.Column.TransactionId, operation.TransId)),
-                    /* {5} BEGIN TIME             */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded2(LocalAuditorForLogClient.Column.BeginTime, operation.Transaction.BeginTime)),
-                    /* {6} END TIME               */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded2(LocalAuditorForLogClient.Column.EndTime, operation.Transaction.EndTime)),
+                    /* {5} BEGIN TIME             */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.BeginTime, operation.Transaction.BeginTime)),
+                    /* {6} END TIME               */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.EndTime, operation.Transaction.EndTime)),
                     /* {7} DESCRIPTION            */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.Description, operation.Transaction.Description)),
                     /* {8} ROW RECONSTRUCTED      */ m_formatter.FormatToRaw(rowReconstructed),
                     /* {9} PAGE ID                */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded(LocalAuditorForLogClient.Column.PageId, operation.PageId)),
@@ -679,8 +679,8 @@ namespace SelsaRen.Engine.Exports
                     /* {17} PARTIALLY RECONSTRUCT */ m_formatter.FormatToRaw(rowPartiallyReconstructed),
                     /* {18} ROW ORDINAL           */ m_formatter.FormatToRaw(rowOrdinal),
                     /* {19} PREV OPERATION LSN    */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded(LocalAuditorForLogClient.Column.PreviousOperationLsn, operation.PreviousOperationLsn)),
-                    /* {20} DURATION              */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded2(LocalAuditorForLogClient.Column.Duration, operation.Transaction.Duration)),
-                    /* {21} LOG ON TIME           */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded2(LocalAuditorForLogClient.Column.LogOnTime, operation.Transaction.LogOnTime)),
+                    /* {20} DURATION              */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.Duration, operation.Transaction.Duration)),
+                    /* {21} LOG ON TIME           */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.LogOnTime, operation.Transaction.LogOnTime)),
                     /* {22} PREFIX                */ m_companyName
                 );
             IncrementTabDepth();

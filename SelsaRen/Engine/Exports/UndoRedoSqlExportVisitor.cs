@@ -738,7 +738,7 @@ namespace SelsaRen.Engine.Exports
             }
             // BLOB, timestamp, xml, geography and geometry values cannot be compared with = in SQL
             // Server. They are left out of whichever list was chosen.
-            List<Field> fields1 = new List<Field>(fields.Count);
+            List<Field> comparableFields = new List<Field>(fields.Count);
             foreach (Field field in fields)
             {
                 // BLOBs cannot be compared in where clause,
@@ -749,9 +749,9 @@ namespace SelsaRen.Engine.Exports
                     (field.Type == DatabaseFieldType.Geography) ||
                     (field.Type == DatabaseFieldType.Geometry)
                     ) { CommonLogger.Debug("Skipping column {0} because it's null, BLOB, timestamp, geography, geometry or xml ", field?.Name); continue; }
-                fields1.Add(field);
+                comparableFields.Add(field);
             }
-            whereFields = fields1;
+            whereFields = comparableFields;
 
             return ret;
         }

@@ -337,8 +337,8 @@ namespace SelsaRen.Engine.Exports
             {
                 using (BinaryStream xmlStream = xmlBlob.GetBinaryStream())
                 {
-                    SqlXml xmlReader = new SqlXml(xmlStream);
-                    XmlReader reader = xmlReader.CreateReader();
+                    SqlXml sqlXml = new SqlXml(xmlStream);
+                    XmlReader reader = sqlXml.CreateReader();
 
                     // ReadOuterXml advances the reader past the element it returns, so the next
                     // node is read only after any other node, whose text is written escaped.
