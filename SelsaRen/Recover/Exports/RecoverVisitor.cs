@@ -92,7 +92,7 @@ namespace SelsaRen.Recover.Exports
         /// <summary>
         /// Rows written for m_lastTable. It is reset when rows from another table start.
         /// </summary>
-        private int m_noOflastTableRecoveredRows = 0;
+        private int m_lastTableRecoveredRowCount = 0;
         private bool m_opened = false;
         private uint m_operationsSinceLastGo;
         private string m_server;
@@ -181,21 +181,21 @@ namespace SelsaRen.Recover.Exports
             }
             #endregion
         }
-        private static char[] s_invalidPathChars;
+        private static char[] s_invalidFileNameChars;
 
         #endregion
         #region Properties
 
-        private static char[] InvalidPathChars
+        private static char[] InvalidFileNameChars
         {
             get
             {
-                if (s_invalidPathChars == null)
+                if (s_invalidFileNameChars == null)
                 {
-                    s_invalidPathChars = Path.GetInvalidFileNameChars();
+                    s_invalidFileNameChars = Path.GetInvalidFileNameChars();
                 }
 
-                return s_invalidPathChars;
+                return s_invalidFileNameChars;
             }
         }
 
@@ -479,9 +479,9 @@ namespace SelsaRen.Recover.Exports
 
         private static string ReplaceInvalidFilenameChars(string inputFileName)
         {
-            for (int i = 0; i < InvalidPathChars.Length; i++)
+            for (int i = 0; i < InvalidFileNameChars.Length; i++)
             {
-                inputFileName = inputFileName.Replace(InvalidPathChars[i], '_');
+                inputFileName = inputFileName.Replace(InvalidFileNameChars[i], '_');
             }
 
             return inputFileName;
@@ -513,10 +513,10 @@ namespace SelsaRen.Recover.Exports
         {
             if (m_lastTable == null)
                 return;
-            if (m_noOflastTableRecoveredRows == 0)
+            if (m_lastTableRecoveredRowCount == 0)
                 WriteLineFormatRaw(NO_ROWS_RECOVERED);
             else
-                WriteLineFormatRaw(m_noOflastTableRecoveredRows == 1 ? RECOVERED_ROW : RECOVERED_ROWS, m_noOflastTableRecoveredRows);
+                WriteLineFormatRaw(m_lastTableRecoveredRowCount == 1 ? RECOVERED_ROW : RECOVERED_ROWS, m_lastTableRecoveredRowCount);
             WriteLineFormatRaw(END_OF_RECOVERED_ROWS, m_lastTable.FullName, m_lastTable.Id);
         }
 
@@ -528,9 +528,9 @@ namespace SelsaRen.Recover.Exports
         private string GetDdlCreateScript(ITable table)
         {
             string fullTableName = GetFullTableName(table);
-            string dosedTableName = fullTableName.Replace("'", "''");
+            string escapedTableName = fullTableName.Replace("'", "''");
             StringBuilder result = new StringBuilder();
-            result.AppendFormat(DDL_CHECK_IF_EXISTS, dosedTableName);
+            result.AppendFormat(DDL_CHECK_IF_EXISTS, escapedTableName);
             result.AppendFormat(DDL_CREATE_TABLE, fullTableName, table.Id);
 
             bool isFirstLine = true;
@@ -615,7 +615,7 @@ namespace SelsaRen.Recover.Exports
                 }
             }
             WriteLineRaw(INSERT_INTO_END);
-            ++m_noOflastTableRecoveredRows;
+            ++m_lastTableRecoveredRowCount;
         }
 
         private void SetupOutputStream()
@@ -640,7 +640,7 @@ namespace SelsaRen.Recover.Exports
             {
                 // The old table's summary is written before its counter is reset.
                 AddCommentTableSummary();
-                m_noOflastTableRecoveredRows = 0;
+                m_lastTableRecoveredRowCount = 0;
                 AddCommentRecoveryStartForTable(row.Table);
             }
         }
