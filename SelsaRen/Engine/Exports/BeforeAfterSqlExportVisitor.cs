@@ -301,7 +301,7 @@ END";
             // A missing begin time or duration becomes an unquoted NULL. All other values go
             // through the formatter.
             WriteLineFormatRaw(INSERT_OPERATION_FORMAT, m_companyName,
-                m_formatter.FormatToRaw((Lsn)operation.Lsn),
+                m_formatter.FormatToRaw(operation.Lsn),
                 m_formatter.FormatToRaw(m_databaseStringHash),
                 operation.Transaction.BeginTime.HasValue ? m_formatter.FormatToRaw(ExportVisitorHelpers.DateToSqlString(operation.Transaction.BeginTime.Value)) : "NULL",
                 m_formatter.FormatToRaw(ExportVisitorHelpers.GetOperationTypeName(operation.OperationType)),

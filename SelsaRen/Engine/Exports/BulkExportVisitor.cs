@@ -156,9 +156,9 @@ namespace SelsaRen.Engine.Exports
 		{
 			// With no rows there is still one operation row, marked not reconstructed with ordinal
 			// 1, plus a PRINT in the script. No detail lines are written.
-			if (((InsertDeleteRowOperation) operation).RowCount == 0)
+			if (operation.RowCount == 0)
 			{
-				OutputOperationHeader(operation, (Row) null, (Row) null, false, false, 1);
+				OutputOperationHeader(operation, null, null, false, false, 1);
 				OutputNoRowsAvailableError(operation);
 				return;
 			}
@@ -166,11 +166,11 @@ namespace SelsaRen.Engine.Exports
 			uint i = 1;
 			m_lineNumber = LINE_NO_START;
 
-			foreach (Row row in (InsertDeleteRowOperation) operation)
+			foreach (Row row in operation)
 			{
 				// Every row gets an operation row, even an invalid one. Only valid rows produce
 				// detail lines.
-				OutputOperationHeader(operation, row, (Row) null, row != null && row.IsValid, false, i++);
+				OutputOperationHeader(operation, row, null, row != null && row.IsValid, false, i++);
 
 				if (row != null && row.IsValid)
 				{
@@ -220,7 +220,7 @@ namespace SelsaRen.Engine.Exports
 
 		protected override void OutputOperation(DeleteRowOperation operation)
 		{
-			if (((InsertDeleteRowOperation)operation).RowCount == 0)
+			if (operation.RowCount == 0)
 			{
 				OutputOperationHeader(operation, null, null, false, false, 1);
 				OutputNoRowsAvailableError(operation);
@@ -230,7 +230,7 @@ namespace SelsaRen.Engine.Exports
 			uint i = 1;
 			m_lineNumber = LINE_NO_START;
 
-			foreach (Row row in (InsertDeleteRowOperation)operation)
+			foreach (Row row in operation)
 			{
 				OutputOperationHeader(operation, row, null, row != null && row.IsValid, false, i++);
 

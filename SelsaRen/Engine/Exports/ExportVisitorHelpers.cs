@@ -507,7 +507,7 @@ namespace SelsaRen.Engine.Exports
         /// <returns>Encoding for the column with the specified collation id.</returns>
         private static System.Text.Encoding GetEncoding(int collationId)
         {
-            return System.Text.Encoding.GetEncoding(SystemProperties.Instance().GetCollationCodePage((int)collationId));
+            return System.Text.Encoding.GetEncoding(SystemProperties.Instance().GetCollationCodePage(collationId));
         }
         #endregion
 

@@ -463,7 +463,7 @@ namespace SelsaRen.Engine.Exports
         {
             WriteLineFormatRaw(
                     DDL_OPERATION_FORMAT,
-                    /* {0} LSN                     */ m_formatter.FormatToRaw((object)operation.Lsn),
+                    /* {0} LSN                     */ m_formatter.FormatToRaw(operation.Lsn),
                     /* {1} OPERATION NAME          */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.OperationType, operation.Name)),
                     /* {2} AFFECTED OBJECT NAME    */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.AffectedObjectName, operation.AffectedObjectName)),
                     /* {3} USERNAME                */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.Username, operation.Transaction.UserName)),
@@ -489,7 +489,7 @@ namespace SelsaRen.Engine.Exports
             WriteLineFormatRaw(
                     DDL_OPERATION_DETAIL_FORMAT,
                     /* {0} TAB               */ m_tabs,
-                    /* {1} LSN               */ m_formatter.FormatToRaw((object)operation.Lsn),
+                    /* {1} LSN               */ m_formatter.FormatToRaw(operation.Lsn),
                     /* {2} PREV OBJ STATE    */ m_formatter.FormatToRaw(operation.PreviousStateScript),
                     /* {3} SUBS OBJ STATE    */ m_formatter.FormatToRaw(operation.SubsequentStateScript),
                     /* {4} TABLE PREFIX      */ m_companyName
@@ -563,7 +563,7 @@ namespace SelsaRen.Engine.Exports
             WriteFormatRaw(
                     UPDATE_OUTPUT_BEGIN_FORMAT,
                     /* {0} TAB    */ m_tabs,
-                    /* {1} LSN    */ m_formatter.FormatToRaw((object)operation.Lsn),
+                    /* {1} LSN    */ m_formatter.FormatToRaw(operation.Lsn),
                     /* {2} LINE   */ m_formatter.FormatToRaw(m_currentLineNo),
                     /* {3} COLUMN */ m_formatter.FormatToRaw(field.Name),
                     /* {4} TYPE   */ m_formatter.FormatToRaw(field.SqlServerTypeDeclaration),
@@ -583,7 +583,7 @@ namespace SelsaRen.Engine.Exports
             WriteFormatRaw(
                     DELETE_OUTPUT_BEGIN_FORMAT,
                     /* {0} TAB    */ m_tabs,
-                    /* {1} LSN    */ m_formatter.FormatToRaw((object)operation.Lsn),
+                    /* {1} LSN    */ m_formatter.FormatToRaw(operation.Lsn),
                     /* {2} LINE   */ m_formatter.FormatToRaw(m_currentLineNo),
                     /* {3} COLUMN */ m_formatter.FormatToRaw(field.Name),
                     /* {4} TYPE   */ m_formatter.FormatToRaw(field.SqlServerTypeDeclaration),
@@ -601,7 +601,7 @@ namespace SelsaRen.Engine.Exports
             WriteFormatRaw(
                     INSERT_OUTPUT_BEGIN_FORMAT,
                     /* {0} TAB    */ m_tabs,
-                    /* {1} LSN    */ m_formatter.FormatToRaw((object)operation.Lsn),
+                    /* {1} LSN    */ m_formatter.FormatToRaw(operation.Lsn),
                     /* {2} LINE   */ m_formatter.FormatToRaw(m_currentLineNo),
                     /* {3} COLUMN */ m_formatter.FormatToRaw(field.Name),
                     /* {4} TYPE   */ m_formatter.FormatToRaw(field.SqlServerTypeDeclaration),
@@ -659,7 +659,7 @@ namespace SelsaRen.Engine.Exports
 
             WriteLineFormatRaw(
                     DML_OPERATION_FORMAT,
-                    /* {0} LSN                    */ m_formatter.FormatToRaw((object)operation.Lsn),
+                    /* {0} LSN                    */ m_formatter.FormatToRaw(operation.Lsn),
                     /* {1} OPERATION TYPE         */ m_formatter.FormatToRaw(NullableIfColumnNotIncluded(LocalAuditorForLogClient.Column.OperationType, operation.OperationType)),
                     /* {2} TABLE NAME             */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.AffectedObjectName, operation.Table.Name)),
                     /* {3} USER NAME              */ m_formatter.FormatToRaw(NullIfColumnNotIncluded(LocalAuditorForLogClient.Column.Username, operation.Transaction.UserName)), 

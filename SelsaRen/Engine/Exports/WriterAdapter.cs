@@ -282,7 +282,7 @@ namespace SelsaRen.Engine.Exports
 
             totalCharsDecoded += (ulong)(2 * charsDecoded); //if '0x' prefix, decoded is twice the bytes of its content
 
-            WriteBlobPart(Utility.ConvertBytesToHexString(buffer, (int)charsDecoded, false));
+            WriteBlobPart(Utility.ConvertBytesToHexString(buffer, charsDecoded, false));
 
             return totalCharsDecoded;
         }
