@@ -158,12 +158,12 @@ namespace SelsaRen.Engine.Exports
 			// 1, plus a PRINT in the script. No detail lines are written.
 			if (operation.RowCount == 0)
 			{
-				OutputOperationHeader(operation, null, null, false, false, 1);
+				OutputOperationHeader(operation, null, null, false, false, ROW_ORDINAL_START);
 				OutputNoRowsAvailableError(operation);
 				return;
 			}
 
-			uint i = 1;
+			uint i = ROW_ORDINAL_START;
 			m_lineNumber = LINE_NO_START;
 
 			foreach (Row row in operation)
@@ -185,7 +185,7 @@ namespace SelsaRen.Engine.Exports
 			// clustered key values are written as new values so the row can still be identified.
 			if (operation.RowAfter == null || operation.RowBefore == null || !operation.RowBefore.IsValid || !operation.RowAfter.IsValid)
 			{
-				OutputOperationHeader(operation, null, operation.ClusteredKey, false, false, 1);
+				OutputOperationHeader(operation, null, operation.ClusteredKey, false, false, ROW_ORDINAL_START);
 				m_lineNumber = LINE_NO_START;
 
 				if (operation.ClusteredKey != null && operation.ClusteredKey.IsValid)
@@ -197,7 +197,7 @@ namespace SelsaRen.Engine.Exports
 			}
 			else
 			{
-				OutputOperationHeader(operation, null, operation.ClusteredKey, true, operation.PartiallyReconstructed, 1);
+				OutputOperationHeader(operation, null, operation.ClusteredKey, true, operation.PartiallyReconstructed, ROW_ORDINAL_START);
 				List<UpdatedField> updatedFields = GetUpdatedFieldsToOutput(operation);
 				m_lineNumber = LINE_NO_START;
 
@@ -222,12 +222,12 @@ namespace SelsaRen.Engine.Exports
 		{
 			if (operation.RowCount == 0)
 			{
-				OutputOperationHeader(operation, null, null, false, false, 1);
+				OutputOperationHeader(operation, null, null, false, false, ROW_ORDINAL_START);
 				OutputNoRowsAvailableError(operation);
 				return;
 			}
 
-			uint i = 1;
+			uint i = ROW_ORDINAL_START;
 			m_lineNumber = LINE_NO_START;
 
 			foreach (Row row in operation)

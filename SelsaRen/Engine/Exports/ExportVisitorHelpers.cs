@@ -120,7 +120,7 @@ namespace SelsaRen.Engine.Exports
         /// <returns>A bit (zero or one) from the specified boolean value.</returns>
         public static string BoolToBit(bool value)
         {
-            return value ? "1" : "0";
+            return value ? BIT_TRUE : BIT_FALSE;
         }
 
         /// <summary>

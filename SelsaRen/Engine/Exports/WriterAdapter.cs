@@ -387,7 +387,7 @@ namespace SelsaRen.Engine.Exports
         public abstract void WriteRaw(string value);
 
         private byte[][] m_readingBuffers = new byte[2][];
-        private char[] m_decodingBuffer = new char[256 * 1024];
+        private char[] m_decodingBuffer = new char[BUFFER_SIZE];
 
         /// <summary>
         /// Adapter for converting values to strings.
