@@ -92,7 +92,7 @@ namespace SelsaRen.Recover.Exports
         private const string DDL_CREATE_TABLE = "\tCREATE TABLE {0} /* ID = {1} */\r\n" +
                                                 "\t(\r\n";
 
-        private static char[] s_invalidPathChars;
+        private static char[] s_invalidFileNameChars;
         private const int BUFFER_SIZE = 1024 * 32 * 1024;
         private const int IN_MEMORY_BLOB_OUTPUT_SIZE_LIMIT_IN_CHARACTERS = 10000000;
 
@@ -101,7 +101,7 @@ namespace SelsaRen.Recover.Exports
         private bool m_identityInserted;
         private string m_lastIdentityTableName = string.Empty;
         private ITable m_lastTable;
-        private int m_noOflastTableRecoveredRows;
+        private int m_lastTableRecoveredRowCount;
         private bool m_opened;
         private uint m_operationsSinceLastGo;
         private string m_server;
@@ -117,8 +117,8 @@ namespace SelsaRen.Recover.Exports
             // the folder goes to the caller.
             if (blobOutput)
             {
-                DirectoryInfo fi = new DirectoryInfo(fileName);
-                m_tempBlobFolder = fi.FullName;
+                DirectoryInfo tempBlobFolderInfo = new DirectoryInfo(fileName);
+                m_tempBlobFolder = tempBlobFolderInfo.FullName;
 
                 if (!Directory.Exists(m_tempBlobFolder))
                     Directory.CreateDirectory(m_tempBlobFolder);
@@ -156,15 +156,15 @@ namespace SelsaRen.Recover.Exports
         public HashSet<ITable> TableList { get; private set; }
         public bool UseDefaultSchema { get; set; }
 
-        private static char[] InvalidPathChars
+        private static char[] InvalidFileNameChars
         {
             get
             {
-                if (s_invalidPathChars == null)
+                if (s_invalidFileNameChars == null)
                 {
-                    s_invalidPathChars = Path.GetInvalidFileNameChars();
+                    s_invalidFileNameChars = Path.GetInvalidFileNameChars();
                 }
-                return s_invalidPathChars;
+                return s_invalidFileNameChars;
             }
         }
 
@@ -184,7 +184,7 @@ namespace SelsaRen.Recover.Exports
 
                 if (visited.Table != null)
                 {
-                    string tableName = ReplaceInvaildFilenameChars(visited.Table.Name);
+                    string tableName = ReplaceInvalidFilenameChars(visited.Table.Name);
                     blobFileName = string.Format(CultureInfo.InvariantCulture,
                         "Blob_{0}_{1}.blob",
                         tableName,
@@ -192,15 +192,15 @@ namespace SelsaRen.Recover.Exports
                 }
                 // FileMode.Create overwrites an existing file of the same name from an earlier
                 // run.
-                using (FileStream oOutStream = new FileStream(Path.Combine(m_tempBlobFolder, blobFileName), FileMode.Create))
+                using (FileStream outputFile = new FileStream(Path.Combine(m_tempBlobFolder, blobFileName), FileMode.Create))
                 {
-                    byte[] inBuffer = new byte[BUFFER_SIZE];
-                    int iTot = 0;
+                    byte[] buffer = new byte[BUFFER_SIZE];
+                    int chunk = 0;
                     // Copies in 32 MiB chunks until Read returns 0; the source stream is read from
                     // its current position and is not closed here.
-                    while ((iTot = visited.Stream.Read(inBuffer, 0, BUFFER_SIZE)) != 0)
+                    while ((chunk = visited.Stream.Read(buffer, 0, BUFFER_SIZE)) != 0)
                     {
-                        oOutStream.Write(inBuffer, 0, iTot);
+                        outputFile.Write(buffer, 0, chunk);
                     }
                 }
             }
@@ -361,7 +361,7 @@ namespace SelsaRen.Recover.Exports
         {
         }
 
-        protected virtual string GetDecleration(IColumn column)
+        protected virtual string GetDeclaration(IColumn column)
         {
             return column.FullTypeDeclaration;
         }
@@ -399,11 +399,11 @@ namespace SelsaRen.Recover.Exports
         }
 
         // Replaces characters that are invalid in file names with underscores.
-        private static string ReplaceInvaildFilenameChars(string inputFileName)
+        private static string ReplaceInvalidFilenameChars(string inputFileName)
         {
-            for (int i = 0; i < InvalidPathChars.Length; i++)
+            for (int i = 0; i < InvalidFileNameChars.Length; i++)
             {
-                inputFileName = inputFileName.Replace(InvalidPathChars[i], '_');
+                inputFileName = inputFileName.Replace(InvalidFileNameChars[i], '_');
             }
             return inputFileName;
         }
@@ -440,13 +440,13 @@ namespace SelsaRen.Recover.Exports
             }
             // Reached only after at least one table header was written, so the zero count is for a
             // table whose rows all failed or were sampled out.
-            if (m_noOflastTableRecoveredRows == 0)
+            if (m_lastTableRecoveredRowCount == 0)
             {
                 WriteLineFormatRaw(NO_ROWS_RECOVERED);
             }
             else
             {
-                WriteLineFormatRaw(m_noOflastTableRecoveredRows == 1 ? RECOVERED_ROW : RECOVERED_ROWS, m_noOflastTableRecoveredRows);
+                WriteLineFormatRaw(m_lastTableRecoveredRowCount == 1 ? RECOVERED_ROW : RECOVERED_ROWS, m_lastTableRecoveredRowCount);
             }
 
             WriteLineFormatRaw(END_OF_RECOVERED_ROWS, m_lastTable.FullName, m_lastTable.Id);
@@ -458,10 +458,10 @@ namespace SelsaRen.Recover.Exports
             // Single quotes are doubled because the name is embedded in N'...' literals in the
             // existence check and PRINT.
             var tableNameConstant = fullTableName.Replace("'", "''");
-            StringBuilder declerationSql = new StringBuilder();
+            StringBuilder declarationSql = new StringBuilder();
 
-            declerationSql.AppendFormat(DDL_CHECK_IF_EXISTS, tableNameConstant);
-            declerationSql.AppendFormat(DDL_CREATE_TABLE, fullTableName, table.Id);
+            declarationSql.AppendFormat(DDL_CHECK_IF_EXISTS, tableNameConstant);
+            declarationSql.AppendFormat(DDL_CREATE_TABLE, fullTableName, table.Id);
 
             bool firstColumn = true;
             foreach (IColumn column in table.Columns)
@@ -475,19 +475,19 @@ namespace SelsaRen.Recover.Exports
 
                 if (!firstColumn)
                 {
-                    declerationSql.Append(",\r\n");
+                    declarationSql.Append(",\r\n");
                 }
                 firstColumn = false;
 
                 Column recoverColumn = column as Column;
-                declerationSql.AppendFormat("\t\t[{0}] {1}", column.Name, GetDecleration(column));
+                declarationSql.AppendFormat("\t\t[{0}] {1}", column.Name, GetDeclaration(column));
 
                 // Collation is stated only for built-in types (ids below 257); user-defined types
                 // carry it in their own definition.
                 if (column.CollationId != 0 &&
                     column.UserTypeId < LOWEST_USER_DEFINED_TYPE_ID)
                 {
-                    declerationSql.AppendFormat(" COLLATE {0}", column.CollationName);
+                    declarationSql.AppendFormat(" COLLATE {0}", column.CollationName);
                 }
 
                 // Nullability and IDENTITY are only known for the concrete Column type; other
@@ -496,23 +496,23 @@ namespace SelsaRen.Recover.Exports
                 {
                     if (recoverColumn.IsNullable)
                     {
-                        declerationSql.AppendFormat(" NULL");
+                        declarationSql.AppendFormat(" NULL");
                     }
                     else
                     {
-                        declerationSql.AppendFormat(" NOT NULL");
+                        declarationSql.AppendFormat(" NOT NULL");
                     }
 
                     if (recoverColumn.IsIdentity)
                     {
-                        declerationSql.AppendFormat(" IDENTITY");
+                        declarationSql.AppendFormat(" IDENTITY");
                     }
                 }
             }
 
-            declerationSql.Append("\r\n\t)");
+            declarationSql.Append("\r\n\t)");
 
-            return declerationSql.ToString();
+            return declarationSql.ToString();
         }
 
         private void OutputError(IRow row, string errorTxt)
@@ -585,7 +585,7 @@ namespace SelsaRen.Recover.Exports
             }
 
             WriteLineRaw(INSERT_INTO_END);
-            m_noOflastTableRecoveredRows++;
+            m_lastTableRecoveredRowCount++;
         }
 
         private void SetupOutputStream()
@@ -609,7 +609,7 @@ namespace SelsaRen.Recover.Exports
                     AddCommentTableSummary();
                     // Reset only on a table change; the counter is never reset after the final
                     // summary.
-                    m_noOflastTableRecoveredRows = 0;
+                    m_lastTableRecoveredRowCount = 0;
                     AddCommentRecoveryStartForTable(row.Table);
                 }
             }

@@ -215,7 +215,7 @@ namespace SelsaRen.Recover.Exports
                 // without a pending read. The read fills one buffer while the other, filled by the
                 // previous read, is decoded below; the parity of currentBufferIndex keeps the two
                 // roles apart.
-                if ((Int64)streamPosition < streamLength)
+                if (streamPosition < streamLength)
                 {
                     // Begin asynchronous reading of the next part only if there are more data to be read
                     readResult = blobStream.BeginRead(bufferForReading, 0, bufferForReading.Length, null, null);
@@ -234,12 +234,12 @@ namespace SelsaRen.Recover.Exports
                 // A read started above is ended first, so the stream is not closed under it.
                 if (!outputSizeIsUnlimited && totalCharsDecoded >= outputSizeLimitInChars)
                 {
-                    if ((Int64)streamPosition < streamLength)
+                    if (streamPosition < streamLength)
                         blobStream.EndRead(readResult);
                     break; // limit of characters reached.
                 }
             }
-            while ((Int64)streamPosition < streamLength);
+            while (streamPosition < streamLength);
 
             // The continuation marker is written only when output stopped at the limit. A value
             // that ends exactly at the limit therefore also gets it.
@@ -310,8 +310,7 @@ namespace SelsaRen.Recover.Exports
             }
 
             totalCharsDecoded += (ulong)charsDecoded;
-            string s = new string(m_decodingBuffer, 0, charsDecoded);
-            WriteBlobPart(s);
+            WriteBlobPart(new string(m_decodingBuffer, 0, charsDecoded));
 
             return totalCharsDecoded;
         }
@@ -421,10 +420,10 @@ namespace SelsaRen.Recover.Exports
 
                 // If this formatter implements the typed interface for T, the typed overload is
                 // used. Otherwise the value falls back to ToString through the object overload.
-                IFormatterToRaw<T> nativeTest = this as IFormatterToRaw<T>;
+                IFormatterToRaw<T> typedFormatter = this as IFormatterToRaw<T>;
                 
-                if (nativeTest != null) 
-                    return nativeTest.FormatToRaw(value.Value);
+                if (typedFormatter != null) 
+                    return typedFormatter.FormatToRaw(value.Value);
                 
                 return FormatToRaw((object)value.Value);
             }
